@@ -1,0 +1,6 @@
+using System;
+
+namespace DataObjects.DataBaseObjects
+{
+    public enum MessageType { Exception, Info }
+}

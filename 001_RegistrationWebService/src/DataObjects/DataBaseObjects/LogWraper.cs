@@ -1,0 +1,6 @@
+using DataObjects.DataBaseObjects;
+using DataObjects.Interfaces;
+
+namespace DataObjects.DataBaseObjects
+{
+}

@@ -1,0 +1,4 @@
+namespace DataObjects.DataBaseObjects
+{
+    public enum SmsType { Invite, Verification };
+}

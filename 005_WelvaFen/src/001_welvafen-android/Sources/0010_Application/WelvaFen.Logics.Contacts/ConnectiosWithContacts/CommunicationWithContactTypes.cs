@@ -1,0 +1,7 @@
+namespace WelvaFen.Logics.ConnectionsWithContacts
+{
+	public enum CommunicationWithContactTypes
+	{
+		PhoneCall, incomingCrunch, outGoingCrunch
+	}
+}

@@ -1,0 +1,9 @@
+namespace WelvaFen.PhoneState
+{
+	public enum RealPhoneStateEnum
+	{
+		Idle,
+		OffHook,
+		Ringing
+	}
+}

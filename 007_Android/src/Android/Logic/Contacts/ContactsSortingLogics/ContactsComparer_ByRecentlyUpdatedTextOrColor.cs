@@ -1,0 +1,46 @@
+using WelvaFen.Logics.Contacts;
+using System.Collections.Generic;
+
+namespace WelvaFen
+{
+    /// <summary>
+    /// Comparer that sort contacts by the recently updated text or color
+    /// </summary>
+    public class ContactsComparer_ByRecentlyUpdatedTextOrColor : IComparer<Contact>
+    {
+        #region IComparer<Contact> Members
+
+        int IComparer<Contact>.Compare(Contact c1, Contact c2)
+        {
+            if (c1.IsInWelvaFen && c2.IsInWelvaFen)
+            {
+                if (c1.LastTextOrColorUpdate.Ticks == 0 && c2.LastTextOrColorUpdate.Ticks != 0)
+                    return 1;
+                if (c2.LastTextOrColorUpdate.Ticks == 0 && c1.LastTextOrColorUpdate.Ticks != 0)
+                    return -1;
+                if (c1.LastTextOrColorUpdate.Ticks < c2.LastTextOrColorUpdate.Ticks)
+                    return 1;
+                if (c1.LastTextOrColorUpdate.Ticks > c2.LastTextOrColorUpdate.Ticks)
+                    return -1;
+            }
+            else
+            {
+                if (!c1.IsInWelvaFen && c2.IsInWelvaFen)
+                    return 1;
+                if (!c2.IsInWelvaFen && c1.IsInWelvaFen)
+                    return -1;
+            }
+
+            if (Android.Text.TextUtils.IsEmpty(c1.DisplayName) && Android.Text.TextUtils.IsEmpty(c2.DisplayName))
+                return 0;
+            else if (Android.Text.TextUtils.IsEmpty(c1.DisplayName))
+                return 1;
+            else if (Android.Text.TextUtils.IsEmpty(c2.DisplayName))
+                return -1;
+
+            return c1.DisplayName.CompareTo(c2.DisplayName);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,29 @@
+using WelvaFen.Logics.Contacts;
+using System.Collections.Generic;
+
+namespace WelvaFen
+{
+    public class ContactsComparer_ByWelvaFen : IComparer<Contact>
+    {
+        #region IComparer<Contact> Members
+
+        int IComparer<Contact>.Compare(Contact c1, Contact c2)
+        {
+            if (c1.IsInWelvaFen && !c2.IsInWelvaFen)
+                return -1;
+            else if (!c1.IsInWelvaFen && c2.IsInWelvaFen)
+                return 1;
+
+            if (Android.Text.TextUtils.IsEmpty(c1.DisplayName) && Android.Text.TextUtils.IsEmpty(c2.DisplayName))
+                return 0;
+            else if (Android.Text.TextUtils.IsEmpty(c1.DisplayName))
+                return 1;
+            else if (Android.Text.TextUtils.IsEmpty(c2.DisplayName))
+                return -1;
+
+            return c1.DisplayName.CompareTo(c2.DisplayName);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,20 @@
+using Android.Graphics;
+
+using WelvaFen.Helpers;
+using WelvaFen.Resources;
+
+namespace WelvaFen
+{
+	public enum ContactsSortType
+	{
+        Name,
+        Star_And_Most_Contacted,
+        WelvaFen,
+        Star,
+        Date_Talked,
+        Availability,
+        TimesContacted,
+        RecentlyUpdatedTextOrColor,
+        RecentlyUpdatedStateOrAutomatic
+	}
+}

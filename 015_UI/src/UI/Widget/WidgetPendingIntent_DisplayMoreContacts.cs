@@ -1,0 +1,30 @@
+using Android.App;
+using Android.Content;
+using Java.Util;
+using WelvaFen.Helpers;
+using System;
+
+namespace WelvaFen.UI.Widget
+{
+    public class WidgetPendingIntent_DisplayMoreContacts
+    {
+        private const string TAG = "WidgetPendingIntent_DisplayMoreContacts";
+
+        public static PendingIntent GetPendingIntent(Context context)
+        {
+            Logger.i(TAG, "GetPendingIntent Started");
+
+            Intent intent = new Intent(context, typeof(WidgetBroadcastReceiver_MoreContacts));
+
+            intent.PutExtra("openWidgetSettings", false);
+            intent.PutExtra("contactsList", false);
+            intent.PutExtra("openMoreContacts", true);
+
+            int requestCode = new Java.Util.Random().NextInt();
+            PendingIntent pendingIntent = PendingIntent.GetBroadcast(context, requestCode, intent, PendingIntentFlags.OneShot);
+
+            Logger.i(TAG, "GetPendingIntent Finished");
+            return pendingIntent;
+        }
+    }
+}

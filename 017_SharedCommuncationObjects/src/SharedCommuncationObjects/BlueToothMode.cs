@@ -1,0 +1,9 @@
+namespace SharedCommuncationObjects
+{
+    public enum BlueToothMode
+    {
+        Off,
+
+        On,
+    }
+}

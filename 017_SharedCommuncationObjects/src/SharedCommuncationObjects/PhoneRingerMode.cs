@@ -1,0 +1,9 @@
+namespace SharedCommuncationObjects
+{
+    public enum PhoneRingerMode
+    {
+        Silent = 0,
+        Vibrate = 1,
+        Normal = 2,
+    }
+}

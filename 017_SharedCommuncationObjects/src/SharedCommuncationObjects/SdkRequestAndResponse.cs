@@ -1,0 +1,12 @@
+namespace SharedCommuncationObjects
+{
+    public class RequestState
+    {
+        public string PhoneNumber { get; set; }
+    }
+
+    public class ResponseState
+    {
+        public StateByBitsRequest State { get; set; }
+    }
+}

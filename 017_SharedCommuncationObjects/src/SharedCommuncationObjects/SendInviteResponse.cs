@@ -1,0 +1,7 @@
+namespace SharedCommuncationObjects
+{
+    public class SendInviteResponse
+    {
+        public string Message { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace SharedCommuncationObjects
+{
+    public enum ShutDownMode
+    {
+        PhoneOn = 0,
+        PhoneOff = 1,
+    }
+}

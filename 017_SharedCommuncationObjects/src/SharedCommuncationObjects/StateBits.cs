@@ -1,0 +1,23 @@
+using System;
+
+namespace SharedCommuncationObjects
+{
+    [Flags]
+    public enum States
+    {
+        IsInConversation =1,
+        ManualAvailabilityStateGreen = 2,
+        ManualAvailabilityStateOrange= 4,
+        ManualAvailabilityStateRed= 8,
+        RingerModeSilent=16,
+        RingerModeVibrate= 32,
+        RingerModeNormal= 64,
+        IsBatteryLow=128,
+        IsCharging=256,
+        IsAirPlaneMode=512,
+        IsPhoneOff=1024,
+        IsBlueToothOn=2048,
+        Empty =4096,
+        IsNotAvailable = 8192
+    }
+}

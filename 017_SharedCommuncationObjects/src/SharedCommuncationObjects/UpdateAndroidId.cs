@@ -1,0 +1,7 @@
+namespace SharedCommuncationObjects
+{
+    public class UpdateAndroidId : BaseRequest
+    {
+        public string AndroidId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SharedCommuncationObjects
+{
+    public class UpdateGcmRequest : BaseRequest
+    {
+        public string GcmCode { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SharedCommuncationObjects
+{
+    public class UserAddedToWelvaFenAdditionalInfo : IAdditionalInfo
+    {
+        public string DeviceType { get; set; }
+    }
+}

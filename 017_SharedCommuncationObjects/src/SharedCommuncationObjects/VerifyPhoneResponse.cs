@@ -1,0 +1,8 @@
+namespace SharedCommuncationObjects
+{
+    public class VerifyPhoneResponse
+    {
+        public NexmoSmsStatus SmsResponseStatus { get; set; }
+        public string SmsResponseErrorText { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace SharedCommuncationObjects._3RdPartyCommunication
+{
+    class NexmoSmsReceipt
+    {
+    }
+}
