@@ -5,5 +5,7 @@ namespace SharedCommuncationObjects
         NoAirPlaneMode,
 
         AirPlaneMode,
+
+        Airplane_On = AirPlaneMode,
     }
 }

@@ -5,5 +5,8 @@ namespace SharedCommuncationObjects
         Normal,
 
         Low,
+
+        Battery_Ok = Normal,
+        Battery_Low = Low,
     }
 }

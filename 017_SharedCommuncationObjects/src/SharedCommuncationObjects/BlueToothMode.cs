@@ -5,5 +5,8 @@ namespace SharedCommuncationObjects
         Off,
 
         On,
+
+        BlueTooth_Off = Off,
+        BlueTooth_On = On,
     }
 }

@@ -5,5 +5,7 @@ namespace SharedCommuncationObjects
         NotCharging,
 
         Charging,
+
+        Not_Charging = NotCharging,
     }
 }

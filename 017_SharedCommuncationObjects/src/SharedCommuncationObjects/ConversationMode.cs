@@ -5,5 +5,8 @@ namespace SharedCommuncationObjects
         Free,
 
         Busy,
+
+        Call_Off = Free,
+        Call_On = Busy,
     }
 }

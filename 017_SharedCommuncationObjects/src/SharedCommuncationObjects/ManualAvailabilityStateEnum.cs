@@ -6,5 +6,12 @@ namespace SharedCommuncationObjects
         Green = 1,
         Orange = 2,
         Red = 3,
+
+        // the names the older state objects use
+        None = White,
+        Available = White,
+        InLesson = Green,
+        Driving = Orange,
+        InMeeting = Red,
     }
 }

@@ -5,5 +5,6 @@ namespace SharedCommuncationObjects
         Silent = 0,
         Vibrate = 1,
         Normal = 2,
+        SoundOn = Normal,
     }
 }

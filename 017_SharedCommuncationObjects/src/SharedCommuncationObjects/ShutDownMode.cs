@@ -4,5 +4,7 @@ namespace SharedCommuncationObjects
     {
         PhoneOn = 0,
         PhoneOff = 1,
+        Open = PhoneOn,
+        Shut_Down = PhoneOff,
     }
 }

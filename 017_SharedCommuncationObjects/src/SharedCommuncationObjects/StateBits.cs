@@ -18,6 +18,19 @@ namespace SharedCommuncationObjects
         IsPhoneOff=1024,
         IsBlueToothOn=2048,
         Empty =4096,
-        IsNotAvailable = 8192
+        IsNotAvailable = 8192,
+
+        // the names the older state objects use
+        InConversation = IsInConversation,
+        InLessonState = ManualAvailabilityStateGreen,
+        InDrivingState = ManualAvailabilityStateOrange,
+        InMeetingState = ManualAvailabilityStateRed,
+        RingerModeIsSilent = RingerModeSilent,
+        RingerModeIsVibrate = RingerModeVibrate,
+        RingerModeIsNormal = RingerModeNormal,
+        LowBattery = IsBatteryLow,
+        IsAirPlaneModeOn = IsAirPlaneMode,
+        PhoneIsOff = IsPhoneOff,
+        PhoneNotAvailable = IsNotAvailable,
     }
 }

@@ -3,4 +3,12 @@ using System;
 namespace DataObjects.DataBaseObjects
 {
     public enum MessageType { Exception, Info }
+
+    public class Log
+    {
+    }
+
+    public class SmsLog
+    {
+    }
 }

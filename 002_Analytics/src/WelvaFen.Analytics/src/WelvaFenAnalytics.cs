@@ -101,6 +101,7 @@ namespace WelvaFen.Analytics
         NumOfContacts,
         NumOfWelvaFenContacts,
         Code,
-        PhoneNumber
+        PhoneNumber,
+        ContactType
     }
 }

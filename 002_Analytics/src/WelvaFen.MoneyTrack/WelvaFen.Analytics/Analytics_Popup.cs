@@ -21,7 +21,7 @@ namespace WelvaFen.Analytics
 
 			_service = service;
 			
-			Tracker = GoogleAnalyticsHelper.GetTracker(service);
+			s_Tracker = GoogleAnalyticsHelper.GetTracker(service);
 			
 			Logger.i(TAG, "Initialize Finished");
 		}
@@ -30,9 +30,7 @@ namespace WelvaFen.Analytics
 		{
 			Logger.i(TAG, "TrackScreen Started");
 
-			SetScreenName(CallPopUpName);
-
-			SendAppView();
+			SetScreenNameAndSendAppView(CallPopUpName);
 
 			Logger.i(TAG, "TrackScreen Finished");
 		}

@@ -5,5 +5,7 @@ namespace SharedCommuncationObjects
         Connected,
 
         NoConnection,
+
+        NotConnected = NoConnection,
     }
 }

@@ -1,0 +1,26 @@
+using Android.Content;
+using WelvaFen.Helpers;
+
+namespace WelvaFen.DB
+{
+    public static class UserManager
+    {
+        private const string TAG = "UserManager";
+
+        private static User s_User;
+
+        /// <summary>
+        /// The user of this phone: a new user with the default state the first time.
+        /// </summary>
+        public static User GetUser()
+        {
+            Logger.i(TAG, "GetUser Called");
+            return s_User ?? (s_User = new User(Android.App.Application.Context));
+        }
+
+        public static string GetFirstWrittenString(Context context)
+        {
+            return context.GetString(Resource.String.first_written_state);
+        }
+    }
+}

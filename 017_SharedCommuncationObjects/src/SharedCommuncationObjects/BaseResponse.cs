@@ -1,0 +1,30 @@
+namespace SharedCommuncationObjects
+{
+    public class BaseResponse
+    {
+        public enum ResponseStatus
+        {
+            OK = 0,
+            Failure = 1,
+        }
+
+        public ResponseStatus Status { get; set; }
+
+        public string OperationComment { get; set; }
+
+        public RegisterInfo RegisterInfo { get; set; }
+    }
+
+    public class BaseResponse<T> : BaseResponse
+    {
+        public T Content { get; set; }
+    }
+
+    public class RegisterInfo
+    {
+        public string AccessToken { get; set; }
+
+        // the address of the server to which the app moved
+        public string Role { get; set; }
+    }
+}

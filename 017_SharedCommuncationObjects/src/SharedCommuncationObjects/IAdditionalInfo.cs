@@ -1,0 +1,6 @@
+namespace SharedCommuncationObjects
+{
+    public interface IAdditionalInfo
+    {
+    }
+}

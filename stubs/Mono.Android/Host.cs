@@ -1,0 +1,77 @@
+// Stand-in for the Android host (Mono.Android): the phone that runs the app. It holds what the device
+// was told (its data folder, connectivity, call state, SIM) and finds the app's resources; the device
+// program (stubs/Device) and the tests set it up.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+
+namespace Android.Runtime
+{
+    public static class Host
+    {
+        static string s_DataDir;
+
+        /// <summary>The app's private folder on this device (shared preferences, files, logs).</summary>
+        public static string DataDir
+        {
+            get { return s_DataDir ?? (s_DataDir = Path.Combine(Path.GetTempPath(), "welvafen-device")); }
+            set { s_DataDir = value; }
+        }
+
+        public static bool IsConnected = true;
+        public static Android.Telephony.CallState CallState = Android.Telephony.CallState.Idle;
+        public static string SimSerialNumber = "8997201000000000001";
+        public static string Line1Number = "";
+        public static string SimCountryIso = "us";
+
+        /// <summary>Where Android's log (logcat) goes; null keeps it quiet.</summary>
+        public static TextWriter LogCat;
+
+        /// <summary>The app's generated resource class (WelvaFen.Resource).</summary>
+        public static Type ResourceType;
+
+        static Dictionary<string, string> s_Strings;
+
+        public static Type FindResourceType()
+        {
+            return ResourceType ?? (ResourceType = AppDomain.CurrentDomain.GetAssemblies()
+                .Select(a => a.GetType("WelvaFen.Resource", false)).FirstOrDefault(t => t != null));
+        }
+
+        /// <summary>The name of a resource id of the given kind ("String", "Layout", "Id", ...).</summary>
+        public static string ResourceName(string kind, int id)
+        {
+            var nested = FindResourceType()?.GetNestedType(kind);
+            var field = nested?.GetFields(BindingFlags.Public | BindingFlags.Static).FirstOrDefault(f => (int)f.GetValue(null) == id);
+            if (field == null)
+            {
+                throw new Android.Content.Res.Resources.NotFoundException(kind + " resource 0x" + id.ToString("x"));
+            }
+            return field.Name;
+        }
+
+        public static string ResourcesDir
+        {
+            get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
+        }
+
+        public static string GetString(int id)
+        {
+            if (s_Strings == null)
+            {
+                s_Strings = new Dictionary<string, string>();
+                foreach (var file in Directory.GetFiles(Path.Combine(ResourcesDir, "values"), "*.xml"))
+                {
+                    foreach (var element in XDocument.Load(file).Root.Elements("string"))
+                    {
+                        s_Strings[(string)element.Attribute("name")] = element.Value.Replace("\\'", "'").Replace("\\n", "\n");
+                    }
+                }
+            }
+            return s_Strings[ResourceName("String", id)];
+        }
+    }
+}
