@@ -9,6 +9,11 @@ namespace WelvaFen
             public const int notification_contact_default_photo_round = 0x7f020000;
         }
 
+        public partial class Raw
+        {
+            public const int init_settings = 0x7f040000;
+        }
+
         public partial class String
         {
             public const int APPSFLYER_KEY = 0x7f050000;

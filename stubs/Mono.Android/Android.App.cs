@@ -16,8 +16,4 @@ namespace Android.App
     public class Activity : ContextWrapper
     {
     }
-
-    public class Service : ContextWrapper
-    {
-    }
 }

@@ -15,7 +15,7 @@ namespace Android.Content
         MultiProcess = 4,
     }
 
-    public abstract class Context : Java.Lang.Object
+    public abstract partial class Context : Java.Lang.Object
     {
         public const string ConnectivityService = "connectivity";
         public const string TelephonyService = "phone";
@@ -151,6 +151,13 @@ namespace Android.Content.Res
         public string GetString(int id)
         {
             return Host.GetString(id);
+        }
+
+        /// <summary>The file of Resources/raw that the id names.</summary>
+        public global::System.IO.Stream OpenRawResource(int id)
+        {
+            var name = Host.ResourceName("Raw", id);
+            return global::System.IO.File.OpenRead(global::System.IO.Directory.GetFiles(global::System.IO.Path.Combine(Host.ResourcesDir, "raw"), name + ".*")[0]);
         }
 
         public class NotFoundException : Java.Lang.Exception

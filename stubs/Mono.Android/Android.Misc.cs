@@ -108,3 +108,17 @@ namespace Android.Net
         }
     }
 }
+
+namespace Android.OS
+{
+    public class Looper : Java.Lang.Object
+    {
+        public static readonly Looper MainLooper = new Looper();
+
+        /// <summary>The main looper on the app's main thread; none on other threads.</summary>
+        public static Looper MyLooper()
+        {
+            return System.Threading.Thread.CurrentThread.ManagedThreadId == Host.MainThreadId ? MainLooper : null;
+        }
+    }
+}

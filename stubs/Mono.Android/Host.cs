@@ -34,6 +34,85 @@ namespace Android.Runtime
         public static Type ResourceType;
 
         static Dictionary<string, string> s_Strings;
+        static readonly List<System.Threading.Tasks.Task> s_Background = new List<System.Threading.Tasks.Task>();
+        static readonly Dictionary<Type, Android.App.Service> s_Services = new Dictionary<Type, Android.App.Service>();
+
+        /// <summary>The main (UI) thread of the app, once the device has booted; -1 before.</summary>
+        public static int MainThreadId = -1;
+
+        public static void RunInBackground(Action work)
+        {
+            lock (s_Background)
+            {
+                s_Background.Add(System.Threading.Tasks.Task.Run(work));
+            }
+        }
+
+        /// <summary>Waits until the work that services and threads started has ended (its faults are logged).</summary>
+        public static void WaitForBackgroundWork()
+        {
+            while (true)
+            {
+                System.Threading.Tasks.Task[] pending;
+                lock (s_Background)
+                {
+                    pending = s_Background.ToArray();
+                    s_Background.Clear();
+                }
+                if (pending.Length == 0)
+                {
+                    return;
+                }
+                foreach (var task in pending)
+                {
+                    try
+                    {
+                        task.Wait();
+                    }
+                    catch (AggregateException ex)
+                    {
+                        Android.Util.Log.Error("Host", "background work failed: " + ex.InnerException);
+                    }
+                }
+            }
+        }
+
+        public static Android.Content.ComponentName StartService(Android.Content.Context context, Android.Content.Intent intent)
+        {
+            Android.App.Service service;
+            lock (s_Services)
+            {
+                if (!s_Services.TryGetValue(intent.Component, out service))
+                {
+                    service = (Android.App.Service)Activator.CreateInstance(intent.Component, true);
+                    s_Services[intent.Component] = service;
+                    service.OnCreate();
+                }
+            }
+            Android.Util.Log.Info("Host", "start service " + intent.Component.Name);
+            service.OnStartCommand(intent, Android.App.StartCommandFlags.None, 1);
+            return new Android.Content.ComponentName(intent.Component.FullName);
+        }
+
+        public static bool StopService(Type type)
+        {
+            Android.App.Service service;
+            lock (s_Services)
+            {
+                if (!s_Services.TryGetValue(type, out service))
+                {
+                    return false;
+                }
+                s_Services.Remove(type);
+            }
+            service.OnDestroy();
+            return true;
+        }
+
+        public static void StopService(Android.App.Service service)
+        {
+            StopService(service.GetType());
+        }
 
         public static Type FindResourceType()
         {

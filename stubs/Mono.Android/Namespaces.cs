@@ -50,4 +50,3 @@ namespace NineOldAndroids { class NamespaceMarker { } }
 namespace NineOldAndroids.Animation { class NamespaceMarker { } }
 namespace NineOldAndroids.View { class NamespaceMarker { } }
 namespace NineOldAndroids.Views { class NamespaceMarker { } }
-namespace Android.OS { class NamespaceMarker { } }

@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using WelvaFen.Helpers;
 
-namespace WelvaFen.Helpers
+namespace WelvaFen
 {
     public static class ExtensionMethods
     {

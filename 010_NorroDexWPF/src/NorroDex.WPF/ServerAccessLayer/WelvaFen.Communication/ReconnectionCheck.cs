@@ -38,12 +38,12 @@ namespace WelvaFen.Communication
                 Java.Lang.Thread.Sleep(300*(cnt*cnt*cnt));
                 if (IsConnected(serverAddress))
                 {
-                    Communication.Global.ServerAccessLayer.WelvaFenServer.IsFaultyConnection = false;
+                    Global.ServerAccessLayer.WelvaFenServer.IsFaultyConnection = false;
                     Global.PendingActions.SendAll(this, true);
                     return;
                 }
             }
-            Communication.Global.ServerAccessLayer.WelvaFenServer.IsFaultyConnection = false;
+            Global.ServerAccessLayer.WelvaFenServer.IsFaultyConnection = false;
         }
 
         static bool IsConnected(string serverAddress)
