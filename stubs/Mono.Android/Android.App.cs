@@ -15,5 +15,15 @@ namespace Android.App
 
     public class Activity : ContextWrapper
     {
+        /// <summary>The activity's views (its content view), found by id.</summary>
+        public virtual T FindViewById<T>(int id) where T : Android.Views.View
+        {
+            return null;
+        }
+
+        public void RunOnUiThread(System.Action action)
+        {
+            Android.Runtime.Host.PostToMainThread(action);
+        }
     }
 }

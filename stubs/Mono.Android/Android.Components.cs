@@ -25,6 +25,11 @@ namespace Android.App
 
         public virtual void OnDestroy() { }
 
+        public virtual Android.OS.IBinder OnBind(Android.Content.Intent intent)
+        {
+            return null;
+        }
+
         public void StopSelf()
         {
             Host.StopService(this);
@@ -51,6 +56,48 @@ namespace Android.App
         }
     }
 
+    /// <summary>An intent that another party (the notification bar, the alarm clock) sends later for the app.</summary>
+    public class PendingIntent : Java.Lang.Object
+    {
+        enum Kind { Activity, Service, Broadcast }
+
+        readonly Kind m_Kind;
+        readonly Android.Content.Context m_Context;
+
+        PendingIntent(Kind kind, Android.Content.Context context, Android.Content.Intent intent)
+        {
+            m_Kind = kind;
+            m_Context = context;
+            Intent = intent;
+        }
+
+        public Android.Content.Intent Intent { get; }
+
+        public static PendingIntent GetActivity(Android.Content.Context context, int requestCode, Android.Content.Intent intent, int flags)
+        {
+            return new PendingIntent(Kind.Activity, context, intent);
+        }
+
+        public static PendingIntent GetService(Android.Content.Context context, int requestCode, Android.Content.Intent intent, int flags)
+        {
+            return new PendingIntent(Kind.Service, context, intent);
+        }
+
+        public static PendingIntent GetBroadcast(Android.Content.Context context, int requestCode, Android.Content.Intent intent, int flags)
+        {
+            return new PendingIntent(Kind.Broadcast, context, intent);
+        }
+
+        public void Send()
+        {
+            Android.Util.Log.Info("PendingIntent", "send " + m_Kind + " " + Intent);
+            if (m_Kind == Kind.Service)
+            {
+                m_Context.StartService(Intent);
+            }
+        }
+    }
+
     public enum StartCommandResult
     {
         NotSticky = 2,
@@ -69,7 +116,7 @@ namespace Android.App
 
 namespace Android.Content
 {
-    public class Intent : Java.Lang.Object
+    public partial class Intent : Java.Lang.Object
     {
         readonly Dictionary<string, object> m_Extras = new Dictionary<string, object>();
 

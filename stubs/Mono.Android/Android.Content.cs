@@ -19,6 +19,8 @@ namespace Android.Content
     {
         public const string ConnectivityService = "connectivity";
         public const string TelephonyService = "phone";
+        public const string VibratorService = "vibrator";
+        public const string AudioService = "audio";
 
         public virtual Context ApplicationContext { get { return Android.App.Application.Context; } }
 
@@ -40,6 +42,8 @@ namespace Android.Content
             {
                 case ConnectivityService: return new Android.Net.ConnectivityManager();
                 case TelephonyService: return new Android.Telephony.TelephonyManager();
+                case VibratorService: return new Android.OS.Vibrator();
+                case AudioService: return new Android.Media.AudioManager();
                 default: return null;
             }
         }

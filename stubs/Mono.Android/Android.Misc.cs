@@ -52,6 +52,12 @@ namespace Android.Text.Format
             return new Java.Text.SimpleDateFormat("HH:mm");
         }
 
+        /// <summary>Formats a time in milliseconds with java's pattern letters.</summary>
+        public static string Format(string format, long inTimeInMillis)
+        {
+            return new Java.Text.SimpleDateFormat(format).Format(new Java.Util.Date(inTimeInMillis));
+        }
+
         public static Java.Text.DateFormat GetDateFormat(Android.Content.Context context)
         {
             return new Java.Text.SimpleDateFormat("dd/MM/yyyy");

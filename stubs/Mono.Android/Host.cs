@@ -10,7 +10,7 @@ using System.Xml.Linq;
 
 namespace Android.Runtime
 {
-    public static class Host
+    public static partial class Host
     {
         static string s_DataDir;
 
@@ -26,6 +26,8 @@ namespace Android.Runtime
         public static string SimSerialNumber = "8997201000000000001";
         public static string Line1Number = "";
         public static string SimCountryIso = "us";
+        public static Android.Media.RingerMode RingerMode = Android.Media.RingerMode.Normal;
+        public static readonly List<Android.Accounts.Account> Accounts = new List<Android.Accounts.Account>();
 
         /// <summary>Where Android's log (logcat) goes; null keeps it quiet.</summary>
         public static TextWriter LogCat;
@@ -39,6 +41,36 @@ namespace Android.Runtime
 
         /// <summary>The main (UI) thread of the app, once the device has booted; -1 before.</summary>
         public static int MainThreadId = -1;
+
+        static readonly Queue<Action> s_MainQueue = new Queue<Action>();
+
+        /// <summary>Queues work for the app's main thread; the device runs it (RunMainQueue).</summary>
+        public static void PostToMainThread(Action work)
+        {
+            lock (s_MainQueue)
+            {
+                s_MainQueue.Enqueue(work);
+            }
+        }
+
+        /// <summary>Runs the main thread's queue until it is empty, on the calling thread as the main thread.</summary>
+        public static void RunMainQueue()
+        {
+            MainThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
+            while (true)
+            {
+                Action work;
+                lock (s_MainQueue)
+                {
+                    if (s_MainQueue.Count == 0)
+                    {
+                        return;
+                    }
+                    work = s_MainQueue.Dequeue();
+                }
+                work();
+            }
+        }
 
         public static void RunInBackground(Action work)
         {

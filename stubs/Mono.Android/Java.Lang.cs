@@ -31,6 +31,15 @@ namespace Java.Lang
         }
     }
 
+    public interface ICharSequence
+    {
+    }
+
+    public interface IRunnable
+    {
+        void Run();
+    }
+
     public class Throwable : System.Exception
     {
         StackTraceElement[] m_Trace = new StackTraceElement[0];

@@ -40,9 +40,27 @@ namespace Java.Util
         Minute = 12,
     }
 
+    public class TimeZone : Java.Lang.Object
+    {
+        public static TimeZone Default { get { return new TimeZone(); } }
+    }
+
+    public class GregorianCalendar : Calendar
+    {
+        public GregorianCalendar(TimeZone zone) { }
+    }
+
     public class Calendar : Java.Lang.Object
     {
-        System.DateTime m_Local = System.DateTime.Now;
+        protected System.DateTime m_Local = System.DateTime.Now;
+
+        public Date Time { get { return new Date(TimeInMillis); } }
+
+        /// <summary>month from 0, as java counts them</summary>
+        public void Set(int year, int month, int day, int hour, int minute, int second)
+        {
+            m_Local = new System.DateTime(year, 1, 1, hour, minute, second, DateTimeKind.Local).AddMonths(month).AddDays(day - 1);
+        }
 
         public static Calendar Instance { get { return new Calendar(); } }
 

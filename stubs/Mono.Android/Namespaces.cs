@@ -1,6 +1,5 @@
 // Stand-in for the Android host (Mono.Android): the namespaces that the app's files import and that hold
 // nothing the app uses yet (a namespace needs a type to exist in the assembly, hence the NamespaceMarker).
-namespace Android.Accounts { class NamespaceMarker { } }
 namespace Android.Animation { class NamespaceMarker { } }
 namespace Android.Annotation { class NamespaceMarker { } }
 namespace Android.Appwidget { class NamespaceMarker { } }
@@ -13,13 +12,11 @@ namespace Android.Gms.Common { class NamespaceMarker { } }
 namespace Android.Gms.Common.Apis { class NamespaceMarker { } }
 namespace Android.Gms.Gcm { class NamespaceMarker { } }
 namespace Android.Gms.Plus { class NamespaceMarker { } }
-namespace Android.Graphics { class NamespaceMarker { } }
 namespace Android.Graphics.Drawables { class NamespaceMarker { } }
 namespace Android.Graphics.Drawables.Shapes { class NamespaceMarker { } }
 namespace Android.Hardware { class NamespaceMarker { } }
 namespace Android.InputMethodServices { class NamespaceMarker { } }
 namespace Android.Locations { class NamespaceMarker { } }
-namespace Android.Media { class NamespaceMarker { } }
 namespace Android.Net.Wifi { class NamespaceMarker { } }
 namespace Android.Nfc { class NamespaceMarker { } }
 namespace Android.Preferences { class NamespaceMarker { } }
@@ -34,18 +31,13 @@ namespace Android.Support.V4.Widget { class NamespaceMarker { } }
 namespace Android.Support.V7.Widget { class NamespaceMarker { } }
 namespace Android.Support.V7.Widget.Helper { class NamespaceMarker { } }
 namespace Android.Text.Method { class NamespaceMarker { } }
-namespace Android.Text.Style { class NamespaceMarker { } }
-namespace Android.Views { class NamespaceMarker { } }
 namespace Android.Views.Accessibility { class NamespaceMarker { } }
 namespace Android.Views.Animations { class NamespaceMarker { } }
 namespace Android.Views.InputMethods { class NamespaceMarker { } }
 namespace Android.Webkit { class NamespaceMarker { } }
-namespace Android.Widget { class NamespaceMarker { } }
 namespace Java.IO { class NamespaceMarker { } }
 namespace Java.Net { class NamespaceMarker { } }
 namespace Java.Nio { class NamespaceMarker { } }
-namespace Java.Util.Concurrent { class NamespaceMarker { } }
-namespace Java.Util.Regex { class NamespaceMarker { } }
 namespace NineOldAndroids { class NamespaceMarker { } }
 namespace NineOldAndroids.Animation { class NamespaceMarker { } }
 namespace NineOldAndroids.View { class NamespaceMarker { } }

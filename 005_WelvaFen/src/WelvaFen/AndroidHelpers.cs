@@ -1,10 +1,10 @@
 using System;
+using WelvaFen.Logics.Contacts;
 using System.Text;
 using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Widget;
-using DataObjects.DataObjects.CommunicationObjects;
 using WelvaFen.Communication;
 using WelvaFen.Analytics;
 using System.Threading.Tasks;
@@ -57,7 +57,7 @@ namespace WelvaFen
                 {
                     if (RaygunClient.Current != null)
                     {
-                        RaygunClient.Current.SendInBackground(e, Global.Resources.DefaultRayGunArguments);
+                        RaygunClient.Current.SendInBackground(e, Helpers.Raygun.DefaultRayGunArguments);
                     }
                 }
                 finally
@@ -108,7 +108,7 @@ namespace WelvaFen
             {
                 if (RaygunClient.Current != null)
                 {
-                    RaygunClient.Current.SendInBackground(e, Global.Resources.DefaultRayGunArguments);
+                    RaygunClient.Current.SendInBackground(e, Helpers.Raygun.DefaultRayGunArguments);
                 }
             }
             finally
@@ -126,27 +126,27 @@ namespace WelvaFen
 		                                                View hlCall, View hlWhatsapp)
 		{
 			switch(contact.SuggestedAction) {
-				case SuggestedActionsEnum.Call:
+				case ContactSuggestedAction.Call:
 					hlCall.Visibility = ViewStates.Visible;
 					hlWhatsapp.Visibility = ViewStates.Gone;
 					hlSms.Visibility = ViewStates.Gone;
 					break;
-				case SuggestedActionsEnum.Whatsapp:
+				case ContactSuggestedAction.Whatsapp:
 					hlCall.Visibility = ViewStates.Gone;
 					hlWhatsapp.Visibility = ViewStates.Visible;
 					hlSms.Visibility = ViewStates.Gone;
 					break;
-				case SuggestedActionsEnum.Sms:
+				case ContactSuggestedAction.Sms:
 					hlCall.Visibility = ViewStates.Gone;
 					hlWhatsapp.Visibility = ViewStates.Gone;
 					hlSms.Visibility = ViewStates.Visible;
 					break;
-				case SuggestedActionsEnum.DontRespond:
+				case ContactSuggestedAction.DontRespond:
 					hlCall.Visibility = ViewStates.Gone;
 					hlWhatsapp.Visibility = ViewStates.Gone;
 					hlSms.Visibility = ViewStates.Gone;
 					break;
-				case SuggestedActionsEnum.DontBother:
+				case ContactSuggestedAction.DontBother:
 					hlCall.Visibility = ViewStates.Gone;
 					hlWhatsapp.Visibility = ViewStates.Gone;
 					hlSms.Visibility = ViewStates.Gone;
@@ -157,30 +157,30 @@ namespace WelvaFen
 		public static void SetContactSuggestedAction(Contact contact, Context context)
 		{
 			if(contact.InternetMode == InternetMode.On && contact.ShutPhone == ShutDownMode.Off) {
-				contact.SuggestedAction = SuggestedActionsEnum.Call;
+				contact.SuggestedAction = ContactSuggestedAction.Call;
 				return;
 			}
 
 			if(contact.ShutPhone == ShutDownMode.On || contact.ConversationMode == ConversationMode.On) {
-				contact.SuggestedAction = contact.CrunchedState == CrunchEnum.On ? SuggestedActionsEnum.DontBother : 
-					SuggestedActionsEnum.DontRespond;
+				contact.SuggestedAction = contact.CrunchedState == ContactCrunchStatus.On ? ContactSuggestedAction.DontBother : 
+					ContactSuggestedAction.DontRespond;
 				return;
 			}
 
 			switch (contact.Availability)
 			{
 				case ManualAvailabilityStateEnum.Available:
-					contact.SuggestedAction = SuggestedActionsEnum.Call;
+					contact.SuggestedAction = ContactSuggestedAction.Call;
 					break;
 				case ManualAvailabilityStateEnum.Busy:
-					contact.SuggestedAction = SuggestedActionsEnum.Call;
+					contact.SuggestedAction = ContactSuggestedAction.Call;
 					break;
 				case ManualAvailabilityStateEnum.BusyCanWait:
-					contact.SuggestedAction = HasWhatsapp(contact, context) ? SuggestedActionsEnum.Whatsapp : 
-						SuggestedActionsEnum.Sms;
+					contact.SuggestedAction = HasWhatsapp(contact, context) ? ContactSuggestedAction.Whatsapp : 
+						ContactSuggestedAction.Sms;
 					break;
 				case ManualAvailabilityStateEnum.Text:
-					contact.SuggestedAction = SuggestedActionsEnum.Sms;
+					contact.SuggestedAction = ContactSuggestedAction.Sms;
 					break;
 			}
 		}
@@ -204,7 +204,7 @@ namespace WelvaFen
 			{
 				if (RaygunClient.Current != null)
 				{
-					RaygunClient.Current.SendInBackground(e, Global.Resources.DefaultRayGunArguments);
+					RaygunClient.Current.SendInBackground(e, Helpers.Raygun.DefaultRayGunArguments);
 				}
 			}
 			finally
@@ -248,7 +248,7 @@ namespace WelvaFen
 			{
 				if (RaygunClient.Current != null)
 				{
-					RaygunClient.Current.SendInBackground(e, Global.Resources.DefaultRayGunArguments);
+					RaygunClient.Current.SendInBackground(e, Helpers.Raygun.DefaultRayGunArguments);
 				}
 			}
 			return isOnline;
@@ -289,16 +289,16 @@ namespace WelvaFen
 		}
 
         public static async Task<string> GetGooglePlayRedirectLink(Activity activity) {
-            var server = Global.Resources.ServerAccessLayer;
+            var server = Global.ServerAccessLayer;
 
-            string link = await server.Alpha.GetShareUrl(activity);
+            string link = (await Task.Run(() => server.Alpha.GetShareUrl(activity))).Content;
 
             if (link == null) {
                 link = SharedPrefsManager.GetPrefs("googlePlayShareRedirectLink");
             }
 
             if (link == null) {
-                link = await server.Alpha.GetShareUrl(activity);
+                link = (await Task.Run(() => server.Alpha.GetShareUrl(activity))).Content;
                 SharedPrefsManager.SavePrefs("googlePlayShareRedirectLink", link);
             }
 

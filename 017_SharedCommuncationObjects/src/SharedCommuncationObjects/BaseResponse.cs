@@ -6,6 +6,13 @@ namespace SharedCommuncationObjects
         {
             OK = 0,
             Failure = 1,
+
+            // the names the older callers use
+            Ok = OK,
+            SUCCESS = OK,
+            Success = OK,
+            Succeed = OK,
+            Succeeded = OK,
         }
 
         public ResponseStatus Status { get; set; }

@@ -8,5 +8,7 @@ namespace SharedCommuncationObjects
 
         Call_Off = Free,
         Call_On = Busy,
+        No_conversation = Free,
+        On = Busy,
     }
 }

@@ -13,5 +13,11 @@ namespace SharedCommuncationObjects
         InLesson = Green,
         Driving = Orange,
         InMeeting = Red,
+
+        // states of the older app that the states of this one do not carry
+        Busy = 4,
+        BusyCanWait = 5,
+        Text = 6,
+        whitout_sound = 7,
     }
 }

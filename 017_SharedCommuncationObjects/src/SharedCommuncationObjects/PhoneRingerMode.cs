@@ -6,5 +6,6 @@ namespace SharedCommuncationObjects
         Vibrate = 1,
         Normal = 2,
         SoundOn = Normal,
+        Ring = Normal,
     }
 }

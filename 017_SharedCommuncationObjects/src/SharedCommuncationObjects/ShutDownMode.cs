@@ -6,5 +6,8 @@ namespace SharedCommuncationObjects
         PhoneOff = 1,
         Open = PhoneOn,
         Shut_Down = PhoneOff,
+        Phone_On = PhoneOn,
+        On = PhoneOff,
+        Off = PhoneOn,
     }
 }

@@ -46,7 +46,17 @@ namespace WelvaFen.Analytics
         Catch_Send_Urgent,
         Catch_Edit_Private_Message,
         Catch_Save_Private_Message,
-        Catch_Send_Private_Message
+        Catch_Send_Private_Message,
+
+        // the actions the older callers name
+        ADD,
+        CALL,
+        EMAIL,
+        InviteClickFromBottom,
+        SMS,
+        UnCrunch,
+        VIEW,
+        WHATSAPP
     }
 
     public enum AnalyticsUpdateWelvaFenActionType
@@ -84,7 +94,8 @@ namespace WelvaFen.Analytics
         Update,
         Popup,
         Share,
-        RateUs
+        RateUs,
+        Explore
     }
 
     public enum AnalyticsCustomDimension

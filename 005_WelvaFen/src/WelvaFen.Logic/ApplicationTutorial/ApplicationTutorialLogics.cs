@@ -1,8 +1,6 @@
 using System;
-using Shared;
 using WelvaFen.Logics.Contacts;
 using WelvaFen.Helpers;
-using Shared.CommuncationObjects;
 using WelvaFen.Logics.ConnectionsWithContacts;
 
 namespace WelvaFen.Logics.ApplicationTutorial

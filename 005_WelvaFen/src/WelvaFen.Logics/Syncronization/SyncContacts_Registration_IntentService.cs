@@ -4,6 +4,7 @@ using Android.Content;
 using Java.Util;
 using Newtonsoft.Json;
 using WelvaFen.Helpers;
+using WelvaFen.DB;
 
 namespace WelvaFen.Logics.Syncronization
 {
@@ -26,6 +27,13 @@ namespace WelvaFen.Logics.Syncronization
 		public static string BROADCAST_RECEIVER_INTENT_FILTER_SYNC_PERCENTAGE = "SyncPercentage";
 		public static string BROADCAST_RECEIVER_EXTRAS_SYNC_PERCENTAGE = "Percentage";
 
+		// the names the registration's receivers read
+		public const string INTENT_SYNCING_PERCENTAGE = "SyncPercentage";
+		public const string INTENT_SYNCING_STATUS = SyncContacts_ChangesDetected_IntentService.BROADCAST_RECEIVER_INTENT_FILTER_SYNC_FINISHED;
+		public const string BROADCAST_RECEIVER_EXTRAS_JUST_NOW_SYNCED_CONTACTS = "JustNowSyncedContacts";
+		public const string BROADCAST_RECEIVER_EXTRAS_NUM_OF_CONTACTS = "NumOfContacts";
+		public const string BROADCAST_RECEIVER_EXTRAS_NUM_OF_WELVAFEN_CONTACTS = "NumOfWelvaFenContacts";
+
 		protected override async void OnHandleIntent(Intent intent) {
 
 		    Logger.i(TAG, "OnHandleIntent Started");
@@ -43,15 +51,15 @@ namespace WelvaFen.Logics.Syncronization
 
 				Logger.i(TAG, "OnHandleIntent before sync contacts");
                 
-				var syncResult = Contacts.ContactsLogics_SyncProcess.SyncContacts(this);
+				var syncResult = Contacts.ContactsLogics_SyncProcess.SyncContacts(this, UserUtils.User.PhoneNumber, UserUtils.User.Region, null);
                 Logger.i(TAG, "OnHandleIntent after sync contacts");
 
                 SendBroadcast_SyncPercentage(35);
 
 
 				Logger.i(TAG, "OnHandleIntent Before Internal Registrations");
-				Analytics.Analytics_Registration.Registered();
-				Analytics.AppsFlyerAnalytics.UserRegistered(this, syncResult.NumberOfWelvaFenContacts);
+				Analytics.Analytics_Registration.Registered(syncResult.NumberOfContacts, syncResult.NumberOfWelvaFenContacts);
+				Analytics.AppsFlyerAnalytics.UserRegistered(this, User.ShortLanguage, syncResult.NumberOfWelvaFenContacts);
 				UserUtils.SaveRegistered(true);
 				Logger.i(TAG, "OnHandleIntent After Internal Registrations");
 
@@ -89,7 +97,7 @@ namespace WelvaFen.Logics.Syncronization
 				Logger.e2(TAG, "OnHandleIntent Failed " + e);
                 if (Mindscape.Raygun4Net.RaygunClient.Current != null)
                 {
-                    Mindscape.Raygun4Net.RaygunClient.Current.SendInBackground(e, Global.Resources.DefaultRayGunArguments);
+                    Mindscape.Raygun4Net.RaygunClient.Current.SendInBackground(e, Helpers.Raygun.DefaultRayGunArguments);
                 }
 			}
 			Logger.i(TAG, "OnHandleIntent Finished");
@@ -115,7 +123,7 @@ namespace WelvaFen.Logics.Syncronization
 
 		private void UpdateAutomaticStates () {
 			Logger.i(TAG, "UpdateAutomaticStates Started");
-			var sender = new PhoneState.FullStateSender(Global.Resources.ServerAccessLayer, this);
+			var sender = new PhoneState.FullStateSender(this);
 			sender.SendFullState();
 			Logger.i(TAG, "UpdateAutomaticStates Finished");
 		}
@@ -124,7 +132,7 @@ namespace WelvaFen.Logics.Syncronization
 			Logger.i(TAG, "GetPrefAndManualStateFromServer Started");
 			var myUser = UserUtils.User;
 
-			var userStatePreference = Global.Resources.ServerAccessLayer.UserPreferences.GetUserStatePreferences(this);
+			var userStatePreference = Global.ServerAccessLayer.UserPreferences.GetUserStatePreferences(this);
 
 			if(userStatePreference.Status == SharedCommuncationObjects.BaseResponse.ResponseStatus.Success){
 				myUser.IsBatteryIndicatorsHidden = userStatePreference.Content.IsHideBatteryAndCharging;
@@ -132,7 +140,7 @@ namespace WelvaFen.Logics.Syncronization
 				myUser.IsStateColorHidden = userStatePreference.Content.IsHideManualAvailability;
 			}
 
-			var fullState = Global.Resources.ServerAccessLayer.States.GetFullState(this);
+			var fullState = Global.ServerAccessLayer.MyFullState.GetMyFullStateFromServer(this);
 
 			if(fullState.Status == SharedCommuncationObjects.BaseResponse.ResponseStatus.Success) {
 				DataObjects.DataBaseObjects.State state = 

@@ -281,6 +281,12 @@ namespace WelvaFen.DAL
 			Logger.i (TAG, "UpdateWelvaFenContact Finished");
 		}
 
+		public static void UpdateWelvafenContactByContact(WelvaFen.Logics.Contacts.Contact contact)
+		{
+			Logger.i (TAG, "UpdateWelvafenContactByContact Called");
+			UpdateWelvaFenContact(WelvaFen.Logics.Contacts.ContactExtensionMethods.ToWelvaFenContact(contact));
+		}
+
 		public static async Task UpdateWelvaFenContactAsync(WelvaFenContact welvaFenContact)
 		{
             Logger.i (TAG, "UpdateWelvaFenContactAsync Started");

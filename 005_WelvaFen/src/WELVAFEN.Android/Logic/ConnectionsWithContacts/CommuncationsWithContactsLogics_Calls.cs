@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using Android.Content;
 using WelvaFen.Logics.Contacts;
 using Android.Provider;
-using Shared;
 using Android.Database;
 using Android.Telephony;
-using WelvaFen.Logics.Helpers;
 using Mindscape.Raygun4Net;
 using WelvaFen.Helpers;
-using Shared.CommuncationObjects;
 using DataObjects;
 
 namespace WelvaFen.Logics.ConnectionsWithContacts
@@ -65,7 +62,7 @@ namespace WelvaFen.Logics.ConnectionsWithContacts
                 WelvaFen.Helpers.Logger.i(TAG, "GetLatestPhoneCalls Failed " + ex.Message);
                 if (RaygunClient.Current != null)
                 {
-                    RaygunClient.Current.SendInBackground(ex, Global.Resources.DefaultRayGunArguments);
+                    RaygunClient.Current.SendInBackground(ex, Helpers.Raygun.DefaultRayGunArguments);
                 }
             }
             finally
@@ -99,7 +96,7 @@ namespace WelvaFen.Logics.ConnectionsWithContacts
             {
                 if (RaygunClient.Current != null)
                 {
-                    RaygunClient.Current.SendInBackground(ex, Global.Resources.DefaultRayGunArguments);
+                    RaygunClient.Current.SendInBackground(ex, Helpers.Raygun.DefaultRayGunArguments);
                 }
             }
 
@@ -130,7 +127,7 @@ namespace WelvaFen.Logics.ConnectionsWithContacts
             {
                 if (RaygunClient.Current != null)
                 {
-                    RaygunClient.Current.SendInBackground(ex, Global.Resources.DefaultRayGunArguments);
+                    RaygunClient.Current.SendInBackground(ex, Helpers.Raygun.DefaultRayGunArguments);
                 }
             }
 
@@ -139,7 +136,7 @@ namespace WelvaFen.Logics.ConnectionsWithContacts
         }
 
         //UPDATE RECAENT CALELS FOR THE CONTACTS
-        public static List<CommunicationWithContact_Call> GetRecentPhoneCallsForContact(Context context, Shared.Contact contact)
+        public static List<CommunicationWithContact_Call> GetRecentPhoneCallsForContact(Context context, Contact contact)
         {
             List<CommunicationWithContact_Call> recentCallsNumbers = new List<CommunicationWithContact_Call>();
             ICursor cur = CreateCursorForRecentCalls(context, contact);
@@ -164,7 +161,7 @@ namespace WelvaFen.Logics.ConnectionsWithContacts
             {
                 if (RaygunClient.Current != null)
                 {
-                    RaygunClient.Current.SendInBackground(ex, Global.Resources.DefaultRayGunArguments);
+                    RaygunClient.Current.SendInBackground(ex, Helpers.Raygun.DefaultRayGunArguments);
                 }
             }
             finally
@@ -176,7 +173,7 @@ namespace WelvaFen.Logics.ConnectionsWithContacts
         }
 
 
-        private static ICursor CreateCursorForRecentCalls(Context context, Shared.Contact contact)
+        private static ICursor CreateCursorForRecentCalls(Context context, Contact contact)
         {
             string[] projection = new string[]{
                 CallLog.Calls.Number,

@@ -1,10 +1,9 @@
 using DataObjects;
 using Mindscape.Raygun4Net;
 using WelvaFen.Helpers;
-using WelvaFen.Logics.Helpers;
-using Shared;
-using Shared.CommuncationObjects;
 using System;
+using WelvaFen.DAL.Models;
+using WelvaFen.Logics.Contacts;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -15,7 +14,7 @@ namespace WelvaFen.Logics.ConnectionsWithContacts
     {
         public static List<CommunicationWithContact_Crunch> GetCrunchWithContact(List<Contact> contacts, CrunchType type)
         {
-            var allCrunches = DAL.GetCrunchesAsync(type);
+            var allCrunches = WelvaFen.DAL.WelvaFenDB_Crunches.GetCrunchesAsync(type);
             List<Crunch> AllCrunches = allCrunches.Result;
 
             var queryCrunches = contacts.Join(AllCrunches,
@@ -31,7 +30,7 @@ namespace WelvaFen.Logics.ConnectionsWithContacts
 
         public static List<CommunicationWithContact_Crunch> GetCrunchWithContact(List<Contact> contacts)
         {
-            var allCrunches = DAL.GetCrunchesAsync();
+            var allCrunches = WelvaFen.DAL.WelvaFenDB_Crunches.GetCrunchesAsync();
             List<Crunch> AllCrunches = allCrunches.Result;
 
             var queryCrunches = contacts.Join(AllCrunches,
@@ -48,13 +47,13 @@ namespace WelvaFen.Logics.ConnectionsWithContacts
 
         public static async Task<List<Crunch>> GetAllCrunches()
         {
-            List<Crunch> listCrunchesByType = await DAL.GetCrunchesAsync();
+            List<Crunch> listCrunchesByType = await WelvaFen.DAL.WelvaFenDB_Crunches.GetCrunchesAsync();
             return listCrunchesByType;
         }
 
         public static void SetAllCrunches(List<Crunch> crunchesList)
         {
-            DAL.SetCrunches(crunchesList);
+            WelvaFen.DAL.WelvaFenDB_Crunches.SetCrunches(crunchesList);
         }
 
     }

@@ -1,6 +1,7 @@
 namespace WelvaFen.Logics.Syncronization
 {
-    using WelvaFen.Shared.Models;
+    using WelvaFen.DAL.Models;
+    using WelvaFen.Logics.Contacts;
 
     using System.Collections.Generic;
     using System.Linq;

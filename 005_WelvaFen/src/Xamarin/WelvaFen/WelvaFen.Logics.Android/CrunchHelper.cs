@@ -8,7 +8,6 @@ using Android.Views;
 using DataObjects;
 using WelvaFen.Analytics;
 using WelvaFen.Logics.Contacts;
-using WelvaFen.Resource;
 using SharedCommuncationObjects;
 using Mindscape.Raygun4Net;
 using Android.Content.Res;
@@ -19,8 +18,6 @@ using System.Runtime.CompilerServices;
 using Android.Views.InputMethods;
 using Android.Graphics.Drawables;
 using Android.Graphics;
-using SharedObjects.Globals;
-using DataAccessLayer;
 using ResponseStatus = SharedCommuncationObjects.BaseResponse.ResponseStatus;
 
 namespace WelvaFen
@@ -42,16 +39,16 @@ namespace WelvaFen
 		{
 			try
 			{
-				Analytics_Fragments_WithContacts.ActionTaken(m_Fragment, contact.CrunchedState == CrunchEnum.IsCrunched ? AnalyticsActionType.UnCrunch : AnalyticsActionType.Crunch);
+				Analytics_Fragments_WithContacts.ActionTaken(m_Fragment, contact.CrunchedState == ContactCrunchStatus.IsCrunched ? AnalyticsActionType.UnCrunch : AnalyticsActionType.Crunch);
 				ResponseStatus updateResponses;
 				if (m_ContextActivity != null)
 				{
 					AndroidHelpers.SetContactSuggestedAction(contact, m_ContextActivity);
-					updateResponses = contact.CrunchedState == CrunchEnum.IsCrunched ? await MoreActions.ActionCrunch(contact, m_ContextActivity, activity) : await MoreActions.DeleteCrunch(contact, m_ContextActivity);
+					updateResponses = contact.CrunchedState == ContactCrunchStatus.IsCrunched ? await MoreActions.ActionCrunch(contact, m_ContextActivity, activity) : await MoreActions.DeleteCrunch(contact, m_ContextActivity);
 				}
 				else
 				{
-					updateResponses = contact.CrunchedState == CrunchEnum.IsCrunched ? await MoreActions.ActionCrunch(contact) : await MoreActions.DeleteCrunch(contact);
+					updateResponses = contact.CrunchedState == ContactCrunchStatus.IsCrunched ? await MoreActions.ActionCrunch(contact) : await MoreActions.DeleteCrunch(contact);
 				}
 
 				if (updateResponses == ResponseStatus.Ok)
@@ -59,19 +56,19 @@ namespace WelvaFen
 					Intent intent = new Intent("WelvafenUpdateContactMainActivity");
 					intent.PutExtra("action", "updated");
 					intent.PutExtra("phonenumber", contact.NormalizedPhoneNum);
-					intent.PutExtra("passedObject", contact.CrunchedState == CrunchEnum.IsCrunched);
+					intent.PutExtra("passedObject", contact.CrunchedState == ContactCrunchStatus.IsCrunched);
 					intent.PutExtra("passedObjectType", "IsAvailable");
 					Application.Context.SendBroadcast(intent);
 				}
 				else
-					contact.CrunchedState = contact.CrunchedState == CrunchEnum.IsCrunched ? CrunchEnum.IsNotCrunched : CrunchEnum.IsCrunched;
+					contact.CrunchedState = contact.CrunchedState == ContactCrunchStatus.IsCrunched ? ContactCrunchStatus.IsNotCrunched : ContactCrunchStatus.IsCrunched;
 
-				DAL.UpdateWelvafenContactByContact(contact);
+				WelvaFen.DAL.WelvaFenDB_WelvaFenContacts.UpdateWelvafenContactByContact(contact);
 			}
 			catch (Exception ex)
 			{
 				if (RaygunClient.Current != null)
-					RaygunClient.Current.SendInBackground(ex, Global.Resources.DefaultRayGunArguments);
+					RaygunClient.Current.SendInBackground(ex, Helpers.Raygun.DefaultRayGunArguments);
 			}
 		}
 	}

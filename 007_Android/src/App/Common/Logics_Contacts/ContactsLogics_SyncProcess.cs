@@ -6,14 +6,10 @@ using Android.OS;
 using Android.Text;
 using Android.Widget;
 using DataObjects.DataBaseObjects;
-using DataObjects.LogicObjects;
 using DataObjects.ServerModels;
 using WelvaFen.DAL;
 using WelvaFen.DAL.Models;
 using WelvaFen.Helpers;
-using WelvaFen.Servers;
-using WelvaFen.SettingsSpace;
-using Public_Constants;
 using SharedCommuncationObjects;
 using DataObjects;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using Uri = System.Uri;
 using System.Text;
 using Android.Content;
 using Android.Net;

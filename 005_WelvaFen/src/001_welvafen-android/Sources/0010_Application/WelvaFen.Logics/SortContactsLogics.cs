@@ -1,4 +1,5 @@
 using System;
+using WelvaFen.Logics.Contacts;
 using System.Collections.Generic;
 using System.Linq;
 using SharedCommuncationObjects;
@@ -6,7 +7,6 @@ using Android.Content;
 using WelvaFen.Helpers;
 using WelvaFen.Logics.ConnectionsWithContacts;
 using WelvaFen.Helpers;
-using WelvaFen.Resource;
 using Android.App;
 
 namespace WelvaFen
@@ -289,10 +289,10 @@ namespace WelvaFen
 				DateTime CallDateTime = callFromContact.CallDateTime;
 				string Key;
 				if(CallDateTime.ToShortDateString() == DateTime.Now.Date.ToShortDateString()) {
-					Key = WelvaFenApplication.Context.Resources.GetString( Resource.String.Today );
+					Key = Android.App.Application.Context.Resources.GetString( Resource.String.Today );
 				}
 				else if(CallDateTime.ToShortDateString() == DateTime.Now.Date.AddDays(-1).ToShortDateString()) {
-					Key = WelvaFenApplication.Context.Resources.GetString( Resource.String.Yesterday );
+					Key = Android.App.Application.Context.Resources.GetString( Resource.String.Yesterday );
 				}
 				else {
 					Key = CallDateTime.ToString("dd/MM");

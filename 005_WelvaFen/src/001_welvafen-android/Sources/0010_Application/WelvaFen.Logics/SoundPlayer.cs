@@ -34,15 +34,15 @@ namespace WelvaFen
         private SoundPlayer()
         {
             mediaPlayers = new Dictionary<Sounds, MediaPlayer>() {
-                {Sounds.CrunchPlayer, MediaPlayer.Create(WelvaFenApplication.Context, Resource.Raw.crunch)},
-                {Sounds.BarOpenClosePlayer, MediaPlayer.Create(WelvaFenApplication.Context, Resource.Raw.bar_open_or_close)},
-                {Sounds.ListUpdatePlayer, MediaPlayer.Create(WelvaFenApplication.Context, Resource.Raw.list_update)},
-                {Sounds.ColorClickPlayer, MediaPlayer.Create(WelvaFenApplication.Context, Resource.Raw.color_click)},
-                {Sounds.Welvafensound, MediaPlayer.Create(WelvaFenApplication.Context, Resource.Raw.welvafen_sound_reshit)},
-				{Sounds.UpdateOkPlayer, MediaPlayer.Create(WelvaFenApplication.Context, Resource.Raw.update_ok)}
+                {Sounds.CrunchPlayer, MediaPlayer.Create(Android.App.Application.Context, Resource.Raw.crunch)},
+                {Sounds.BarOpenClosePlayer, MediaPlayer.Create(Android.App.Application.Context, Resource.Raw.bar_open_or_close)},
+                {Sounds.ListUpdatePlayer, MediaPlayer.Create(Android.App.Application.Context, Resource.Raw.list_update)},
+                {Sounds.ColorClickPlayer, MediaPlayer.Create(Android.App.Application.Context, Resource.Raw.color_click)},
+                {Sounds.Welvafensound, MediaPlayer.Create(Android.App.Application.Context, Resource.Raw.welvafen_sound_reshit)},
+				{Sounds.UpdateOkPlayer, MediaPlayer.Create(Android.App.Application.Context, Resource.Raw.update_ok)}
             };
 
-            _vibrate = (Vibrator)WelvaFenApplication.Context.GetSystemService("vibrator");
+            _vibrate = (Vibrator)Android.App.Application.Context.GetSystemService("vibrator");
         }
 
         public void Play(Sounds sounds, SharedCommuncationObjects.ManualAvailabilityStateEnum availability)
@@ -66,7 +66,7 @@ namespace WelvaFen
 
         bool CheckConditions(SharedCommuncationObjects.ManualAvailabilityStateEnum availability)
         {
-            AudioManager am = (AudioManager)WelvaFenApplication.Context.GetSystemService("audio");
+            AudioManager am = (AudioManager)Android.App.Application.Context.GetSystemService("audio");
             if(availability != SharedCommuncationObjects.ManualAvailabilityStateEnum.InMeeting
                 && availability != SharedCommuncationObjects.ManualAvailabilityStateEnum.whitout_sound 
                 && am.RingerMode == RingerMode.Normal)

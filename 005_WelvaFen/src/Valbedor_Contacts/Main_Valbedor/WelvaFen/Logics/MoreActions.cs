@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Analytics;
 using Android.App;
 using Android.Content;
 using Android.Database;
@@ -13,14 +12,15 @@ using Mindscape.Raygun4Net;
 using WelvaFen.Analytics;
 using WelvaFen.Communication;
 using WelvaFen.Logics.Contacts;
-using Shared;
+using WelvaFen.DAL.Models;
+using WelvaFen.DB;
 using Uri = Android.Net.Uri;
 
 namespace WelvaFen
 {
     public static class MoreActions
     {
-        static ServerAccessLayer sal = Global.Resources.ServerAccessLayer;
+        static ServerAccessLayer sal = Global.ServerAccessLayer;
 
         public static async System.Threading.Tasks.Task<SharedCommuncationObjects.BaseResponse.ResponseStatus> ActionCrunch(Contact contact, Context context, Activity activity)
         {
@@ -30,10 +30,10 @@ namespace WelvaFen
                 AndroidContacts.GetContactsPhoneNumberByLookupKey(context, contact);
             }
             
-            SharedCommuncationObjects.BaseResponse response = await sal.Crunch.AddCrunchAsync(context, contact.NormalizedPhoneNum);
+            SharedCommuncationObjects.BaseResponse response = await System.Threading.Tasks.Task.Run(() => sal.Crunch.AddCrunch(context, contact.NormalizedPhoneNum));
             if (response.Status == SharedCommuncationObjects.BaseResponse.ResponseStatus.OK)
             {
-                if (activity != null && WelvaFen.Logics.ApplicationTutorial.ApplicationTutorialLogics.GetInstance().GetIsFirstCrunchClick() == true && contact.CrunchedState == (CrunchEnum.Have) )
+                if (activity != null && WelvaFen.Logics.ApplicationTutorial.ApplicationTutorialLogics.GetInstance().GetIsFirstCrunchClick() == true && contact.CrunchedState == (ContactCrunchStatus.Have) )
                 {
                     LinearLayout m_Tutorial_first_crunch_popup_layout = activity.FindViewById<LinearLayout>(Resource.Id.tutorial_first_crunch_popup_linear_layout);
                     m_Tutorial_first_crunch_popup_layout.Click += m_Tutorial_first_crunch_popup_Click;
@@ -46,8 +46,8 @@ namespace WelvaFen
                 }
                
                 //save the crunch in local db
-                global::Shared.Crunch crunch = new global::Shared.Crunch(contact.NormalizedPhoneNum, DateTime.Now, CrunchType.Given, false, false);
-                await DAL.InsertCrunchToDbAsync(crunch);
+                WelvaFen.DAL.Models.Crunch crunch = new WelvaFen.DAL.Models.Crunch(contact.NormalizedPhoneNum, DateTime.Now, CrunchType.Given, false, false);
+                await WelvaFen.DAL.WelvaFenDB_Crunches.InsertCrunchToDbAsync(crunch);
             }
             else
             {
@@ -66,12 +66,12 @@ namespace WelvaFen
         public static async System.Threading.Tasks.Task<SharedCommuncationObjects.BaseResponse.ResponseStatus> ActionCrunch(Contact contact)
         {
             SoundPlayer.Instance.PlayAndVibrate(Sounds.CrunchPlayer, User.Availability);
-            SharedCommuncationObjects.BaseResponse response = await sal.Crunch.AddCrunchAsync(null, contact.NormalizedPhoneNum);
+            SharedCommuncationObjects.BaseResponse response = await System.Threading.Tasks.Task.Run(() => sal.Crunch.AddCrunch(null, contact.NormalizedPhoneNum));
             if (response.Status == SharedCommuncationObjects.BaseResponse.ResponseStatus.OK)
             {
                 //save the crunch in local db
-                global::Shared.Crunch crunch = new global::Shared.Crunch(contact.NormalizedPhoneNum, DateTime.Now, CrunchType.Given, false, false);
-                await DAL.InsertCrunchToDbAsync(crunch);
+                WelvaFen.DAL.Models.Crunch crunch = new WelvaFen.DAL.Models.Crunch(contact.NormalizedPhoneNum, DateTime.Now, CrunchType.Given, false, false);
+                await WelvaFen.DAL.WelvaFenDB_Crunches.InsertCrunchToDbAsync(crunch);
             }
 
             return response.Status;
@@ -84,14 +84,14 @@ namespace WelvaFen
             {
                 AndroidContacts.GetContactsPhoneNumberByLookupKey(context, contact);
             }
-            SharedCommuncationObjects.BaseResponse response = await sal.Crunch.DeleteCrunchAsync(context, contact.NormalizedPhoneNum);
+            SharedCommuncationObjects.BaseResponse response = await System.Threading.Tasks.Task.Run(() => sal.Crunch.DeleteCrunch(context, contact.NormalizedPhoneNum));
             if (response.Status == SharedCommuncationObjects.BaseResponse.ResponseStatus.OK)
             {
                 //mark the crunch as cancelled in local db
-                global::Shared.Crunch crunch = await DAL.GetCrunchAsync(contact.NormalizedPhoneNum);
+                WelvaFen.DAL.Models.Crunch crunch = await WelvaFen.DAL.WelvaFenDB_Crunches.GetCrunchAsync(contact.NormalizedPhoneNum);
                 crunch.IsCancelled = true;
                 crunch.DateFinished = DateTime.Now;
-                await DAL.UpdateCrunchAsync(crunch);
+                await WelvaFen.DAL.WelvaFenDB_Crunches.UpdateCrunchAsync(crunch);
             }
             else
             {
@@ -104,14 +104,14 @@ namespace WelvaFen
         public static async System.Threading.Tasks.Task<SharedCommuncationObjects.BaseResponse.ResponseStatus> DeleteCrunch(Contact contact)
         {
             SoundPlayer.Instance.PlayAndVibrate(Sounds.CrunchPlayer, User.Availability);
-            SharedCommuncationObjects.BaseResponse response = await sal.Crunch.DeleteCrunchAsync(null, contact.NormalizedPhoneNum);
+            SharedCommuncationObjects.BaseResponse response = await System.Threading.Tasks.Task.Run(() => sal.Crunch.DeleteCrunch(null, contact.NormalizedPhoneNum));
             if (response.Status == SharedCommuncationObjects.BaseResponse.ResponseStatus.OK)
             {
                 //mark the crunch as cancelled in local db
-                global::Shared.Crunch crunch = await DAL.GetCrunchAsync(contact.NormalizedPhoneNum);
+                WelvaFen.DAL.Models.Crunch crunch = await WelvaFen.DAL.WelvaFenDB_Crunches.GetCrunchAsync(contact.NormalizedPhoneNum);
                 crunch.IsCancelled = true;
                 crunch.DateFinished = DateTime.Now;
-                await DAL.UpdateCrunchAsync(crunch);
+                await WelvaFen.DAL.WelvaFenDB_Crunches.UpdateCrunchAsync(crunch);
             }
 
             return response.Status;
@@ -126,7 +126,7 @@ namespace WelvaFen
             else
             {
                 Analytics_Fragments_WithContacts.ContactActivities(AnalyticsActionType.VIEW,
-                    contactPhoneNumber: null, senderFragment: senderFragment);
+                    extra: null, analyticsWindowType: senderFragment);
                 Intent viewIntent = new Intent(Intent.ActionEdit);
                 Uri viewUri = ContentUris.WithAppendedId(ContactsContract.Contacts.ContentUri, contact.Id);
                 viewIntent.SetData(viewUri);
@@ -175,7 +175,7 @@ namespace WelvaFen
             {
                 if (RaygunClient.Current != null)
                 {
-                    RaygunClient.Current.SendInBackground(ex, Global.Resources.DefaultRayGunArguments);
+                    RaygunClient.Current.SendInBackground(ex, Helpers.Raygun.DefaultRayGunArguments);
                 }
             }
             finally

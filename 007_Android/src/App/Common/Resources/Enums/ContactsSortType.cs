@@ -1,7 +1,6 @@
 using Android.Graphics;
 
 using WelvaFen.Helpers;
-using WelvaFen.Resources;
 
 namespace WelvaFen
 {

@@ -1,14 +1,23 @@
 using Android.Graphics;
 
 using WelvaFen.Helpers;
-using WelvaFen.Resources;
 
 namespace WelvaFen.Logics.Contacts
 {
     public enum ContactCrunchStatus
     {
         Normal,
-        Crunched
+        Crunched,
+
+        // the names the older callers use
+        IsNotCrunched = Normal,
+        NotCrunched = Normal,
+        Uncrunched = Normal,
+        NotCrunchedByOther = Normal,
+        IsCrunched = Crunched,
+        On = Crunched,
+        Have = Crunched,
+        CrunchedByOtherCurrently = Crunched,
     }
     
     
@@ -23,6 +32,12 @@ namespace WelvaFen.Logics.Contacts
         WhatsApp,
         SMS,
         Crunch,
-        ActiveCrunch
+        ActiveCrunch,
+        DontRespond,
+        DontBother,
+
+        // the names the older callers use
+        Sms = SMS,
+        Whatsapp = WhatsApp,
     }
 }

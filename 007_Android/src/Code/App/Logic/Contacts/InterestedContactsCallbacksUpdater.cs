@@ -8,7 +8,6 @@ using WelvaFen.Helpers;
 using Java.Lang;
 using SharedCommuncationObjects;
 using DataObjects.DataBaseObjects;
-using Global = WelvaFen.ServerAccessLayer.Global;
 
 namespace WelvaFen.Logics.Contacts
 {

@@ -6,9 +6,7 @@ using Android.Content;
 using System.Threading;
 using Android.OS;
 using SharedCommuncationObjects;
-using Global = WelvaFen.ServerAccessLayer.Global;
 using DataObjects.DataBaseObjects;
-using GeoCoordinate = WelvaFen.Helpers.GeoCoordinate;
 using 	Android.Content.PM;
 
 namespace WelvaFen.Logics.Contacts

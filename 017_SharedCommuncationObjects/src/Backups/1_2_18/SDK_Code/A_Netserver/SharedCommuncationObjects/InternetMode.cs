@@ -7,5 +7,6 @@ namespace SharedCommuncationObjects
         NoConnection,
 
         NotConnected = NoConnection,
+        On = Connected,
     }
 }
