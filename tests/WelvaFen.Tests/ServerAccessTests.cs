@@ -1,4 +1,3 @@
-extern alias server;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,53 +7,17 @@ using DataObjects.DataBaseObjects;
 using SharedCommuncationObjects;
 using WelvaFen.DB;
 using Xunit;
-using WelvaFenServerHost = server::WelvaFenServerStandIn.WelvaFenServerHost;
 
 namespace WelvaFen.Tests
 {
     /// <summary>010 as the app calls it, against the server replacement on the address of the app's settings.</summary>
     public class ServerAccessTests : IDisposable
     {
-        readonly Microsoft.AspNetCore.Builder.WebApplication m_Server;
-        readonly string m_SmsLog;
-
-        public ServerAccessTests()
-        {
-            TestDevice.Reset();
-            Global.s_ApplicationContext = Application.Context;
-            m_SmsLog = Path.Combine(Path.GetTempPath(), "welvafen-tests", Path.GetRandomFileName(), "sms.log");
-            m_Server = WelvaFenServerHost.Start(InitSettings.getInstance(Application.Context).GetServerAddress(), m_SmsLog);
-        }
+        readonly TestServer m_Server = new TestServer();
 
         public void Dispose()
         {
-            m_Server.StopAsync().Wait();
-        }
-
-        /// <summary>A phone of its own: its data folder and the server-access layer that reads its token.</summary>
-        static string NewPhone()
-        {
-            var dir = TestDevice.Reset();
-            Global.RenewServer();
-            return dir;
-        }
-
-        static void UsePhone(string dir)
-        {
-            Android.Runtime.Host.DataDir = dir;
-            Global.RenewServer();
-        }
-
-        string Register(string phoneNumber)
-        {
-            var context = Application.Context;
-            var sent = Global.ServerAccessLayer.Account.SendVerifyingCodeToDevice(context, phoneNumber);
-            Assert.Equal(BaseResponse.ResponseStatus.OK, sent.Status);
-            var sms = File.ReadAllLines(m_SmsLog).Last(l => l.StartsWith("SMS to " + phoneNumber + ":"));
-            var code = sms.Substring(sms.LastIndexOf(' ') + 1);
-            var verified = Global.ServerAccessLayer.Account.VerifyPhoneCode(context, phoneNumber, code, "gcm-" + phoneNumber, null, null, 2.0, "hello", "android-id");
-            Assert.Equal(BaseResponse.ResponseStatus.OK, verified.Status);
-            return code;
+            m_Server.Dispose();
         }
 
         static SyncContactsRequest AddressBook(string myNumber, params string[] numbers)
@@ -71,10 +34,10 @@ namespace WelvaFen.Tests
         public void TwoUsersRegisterSyncAndOneReadsTheOthersState()
         {
             var context = Application.Context;
-            var ann = NewPhone();
-            Register("+12025550101");
-            var bob = NewPhone();
-            Register("+12025550102");
+            var ann = TestServer.NewPhone();
+            m_Server.Register("+12025550101");
+            var bob = TestServer.NewPhone();
+            m_Server.Register("+12025550102");
 
             // Bob's address book holds Ann (as he wrote her number) and a number of no user
             var synced = Global.ServerAccessLayer.Action.SyncContacts(context, AddressBook("+12025550102", "(202) 555-0101", "202-555-0199"));
@@ -84,7 +47,7 @@ namespace WelvaFen.Tests
             Assert.True(annRow.IsInWelvafen);
             Assert.False(synced.Content.Contacts.Single(c => c.Id == 2).PhoneNumbers.Single().IsInWelvafen);
 
-            UsePhone(ann);
+            TestServer.UsePhone(ann);
             Assert.Equal(BaseResponse.ResponseStatus.OK, Global.ServerAccessLayer.Action.SyncContacts(context, AddressBook("+12025550101", "+1 202 555 0102")).Status);
             var user = UserManager.GetUser();
             User.UserText = "In a meeting";
@@ -94,7 +57,7 @@ namespace WelvaFen.Tests
             Assert.Equal(BaseResponse.ResponseStatus.OK, Global.ServerAccessLayer.MyFullState.SendMyFullStateToServer(context, state).Status);
             Assert.Equal(BaseResponse.ResponseStatus.OK, Global.ServerAccessLayer.Crunch.AddCrunch(context, "+12025550102").Status);
 
-            UsePhone(bob);
+            TestServer.UsePhone(bob);
             var states = Global.ServerAccessLayer.ContactsFullStates.GetContactsFullStates(context,
                 new RequestContactsStates { PhoneNumbers = new List<string> { "+12025550101" }, UpdateInterestredNumbers = true });
             var annState = states.Content.Single();
@@ -102,7 +65,7 @@ namespace WelvaFen.Tests
             Assert.Equal("In a meeting", annState.StateText);
             Assert.True(annState.Has(States.ManualAvailabilityStateRed));
 
-            var crunch = WelvaFenServerHost.StoreOf(m_Server).Crunches().Single();
+            var crunch = m_Server.Store.Crunches().Single();
             Assert.Equal("+12025550101", crunch.CruncherPhoneNumber);
             Assert.Equal("+12025550102", crunch.TargetCrunchPhoneNumber);
         }
@@ -111,18 +74,18 @@ namespace WelvaFen.Tests
         public void AWrongCodeIsRefusedAndNothingIsSentWithoutConnectivity()
         {
             var context = Application.Context;
-            NewPhone();
+            TestServer.NewPhone();
             Global.ServerAccessLayer.Account.SendVerifyingCodeToDevice(context, "+12025550103");
             var refused = Global.ServerAccessLayer.Account.VerifyPhoneCode(context, "+12025550103", "0000x", "gcm", null, null, 2.0, "", "android-id");
             Assert.Equal(BaseResponse.ResponseStatus.Failure, refused.Status);
             Assert.Equal(NexmoSmsStatus.CodeDoesntMatch, refused.Content.SmsResponseStatus);
-            Assert.Empty(WelvaFenServerHost.StoreOf(m_Server).RegisteredPhoneNumbers());
+            Assert.Empty(m_Server.Store.RegisteredPhoneNumbers());
 
             Android.Runtime.Host.IsConnected = false;
             var offline = Global.ServerAccessLayer.Account.SendVerifyingCodeToDevice(context, "+12025550104");
             Assert.Equal(BaseResponse.ResponseStatus.Failure, offline.Status);
             Assert.Equal("ConnectionProblem", offline.OperationComment);
-            Assert.DoesNotContain(File.ReadAllLines(m_SmsLog), l => l.Contains("+12025550104"));
+            Assert.DoesNotContain(File.ReadAllLines(m_Server.SmsLog), l => l.Contains("+12025550104"));
         }
     }
 }
