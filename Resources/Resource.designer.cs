@@ -48,6 +48,10 @@ namespace WelvaFen
             public const int state_busy = 0x7f050012;
             public const int state_do_not_disturb = 0x7f050013;
             public const int state_none = 0x7f050014;
+            public const int calendar_event = 0x7f050015;
+            public const int business_changed_open_close = 0x7f050016;
+            public const int GCM_SENDER_ID = 0x7f050017;
+            public const int RAYGUN_KEY = 0x7f050018;
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Android.App
         public string Name { get; set; }
     }
 
-    public class Service : Android.Content.ContextWrapper
+    public partial class Service : Android.Content.ContextWrapper
     {
         public virtual void OnCreate() { }
 
@@ -64,28 +64,44 @@ namespace Android.App
         readonly Kind m_Kind;
         readonly Android.Content.Context m_Context;
 
-        PendingIntent(Kind kind, Android.Content.Context context, Android.Content.Intent intent)
+        PendingIntent(Kind kind, Android.Content.Context context, Android.Content.Intent intent, int requestCode)
         {
             m_Kind = kind;
+            RequestCode = requestCode;
             m_Context = context;
             Intent = intent;
         }
 
         public Android.Content.Intent Intent { get; }
 
-        public static PendingIntent GetActivity(Android.Content.Context context, int requestCode, Android.Content.Intent intent, int flags)
+        public int RequestCode { get; }
+
+        /// <summary>Two pending intents are the same when they would send the same intent (as Android's filterEquals).</summary>
+        public override bool Equals(object obj)
         {
-            return new PendingIntent(Kind.Activity, context, intent);
+            var other = obj as PendingIntent;
+            return other != null && other.m_Kind == m_Kind && other.RequestCode == RequestCode && other.Intent.Action == Intent.Action
+                && other.Intent.Component == Intent.Component && Equals(other.Intent.Data?.ToString(), Intent.Data?.ToString()) && other.Intent.Type == Intent.Type;
         }
 
-        public static PendingIntent GetService(Android.Content.Context context, int requestCode, Android.Content.Intent intent, int flags)
+        public override int GetHashCode()
         {
-            return new PendingIntent(Kind.Service, context, intent);
+            return (Intent.Action ?? "").GetHashCode() ^ RequestCode;
         }
 
-        public static PendingIntent GetBroadcast(Android.Content.Context context, int requestCode, Android.Content.Intent intent, int flags)
+        public static PendingIntent GetActivity(Android.Content.Context context, int requestCode, Android.Content.Intent intent, PendingIntentFlags flags)
         {
-            return new PendingIntent(Kind.Broadcast, context, intent);
+            return new PendingIntent(Kind.Activity, context, intent, requestCode);
+        }
+
+        public static PendingIntent GetService(Android.Content.Context context, int requestCode, Android.Content.Intent intent, PendingIntentFlags flags)
+        {
+            return new PendingIntent(Kind.Service, context, intent, requestCode);
+        }
+
+        public static PendingIntent GetBroadcast(Android.Content.Context context, int requestCode, Android.Content.Intent intent, PendingIntentFlags flags)
+        {
+            return new PendingIntent(Kind.Broadcast, context, intent, requestCode);
         }
 
         public void Send()
@@ -94,6 +110,14 @@ namespace Android.App
             if (m_Kind == Kind.Service)
             {
                 m_Context.StartService(Intent);
+            }
+            else if (m_Kind == Kind.Broadcast)
+            {
+                Host.SendBroadcast(m_Context, Intent);
+            }
+            else
+            {
+                m_Context.StartActivity(Intent);
             }
         }
     }

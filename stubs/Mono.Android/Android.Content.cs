@@ -21,6 +21,7 @@ namespace Android.Content
         public const string TelephonyService = "phone";
         public const string VibratorService = "vibrator";
         public const string AudioService = "audio";
+        public const string AlarmService = "alarm";
 
         public virtual Context ApplicationContext { get { return Android.App.Application.Context; } }
 
@@ -44,6 +45,7 @@ namespace Android.Content
                 case TelephonyService: return new Android.Telephony.TelephonyManager();
                 case VibratorService: return new Android.OS.Vibrator();
                 case AudioService: return new Android.Media.AudioManager();
+                case AlarmService: return new Android.App.AlarmManager();
                 default: return null;
             }
         }

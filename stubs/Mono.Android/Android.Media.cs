@@ -44,7 +44,7 @@ namespace Android.Media
         Normal = 2,
     }
 
-    public class AudioManager : Java.Lang.Object
+    public partial class AudioManager : Java.Lang.Object
     {
         public RingerMode RingerMode
         {

@@ -68,6 +68,17 @@ namespace Android.Text.Format
     {
         DateTime m_Local;
 
+        public void SetToNow()
+        {
+            m_Local = Host.Now;
+        }
+
+        /// <summary>The time in milliseconds since 1970.</summary>
+        public long ToMillis(bool ignoreDst)
+        {
+            return new DateTimeOffset(m_Local).ToUnixTimeMilliseconds();
+        }
+
         public void Set(long millis)
         {
             m_Local = DateTimeOffset.FromUnixTimeMilliseconds(millis).LocalDateTime;
@@ -90,7 +101,7 @@ namespace Android.Telephony
         Offhook = 2,
     }
 
-    public class TelephonyManager : Java.Lang.Object
+    public partial class TelephonyManager : Java.Lang.Object
     {
         public CallState CallState { get { return Host.CallState; } }
         public string SimSerialNumber { get { return Host.SimSerialNumber; } }
@@ -106,7 +117,7 @@ namespace Android.Net
         public bool IsConnected { get; set; }
     }
 
-    public class ConnectivityManager : Java.Lang.Object
+    public partial class ConnectivityManager : Java.Lang.Object
     {
         public NetworkInfo ActiveNetworkInfo
         {

@@ -10,7 +10,7 @@ namespace Java.Util.Concurrent
         void Shutdown();
     }
 
-    public static class Executors
+    public static partial class Executors
     {
         class Pool : Java.Lang.Object, IExecutorService
         {

@@ -3,7 +3,7 @@ using System.Diagnostics;
 
 namespace Java.Lang
 {
-    public class Object : System.IDisposable
+    public partial class Object : System.IDisposable
     {
         object m_Value;
 

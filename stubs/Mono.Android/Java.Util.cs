@@ -40,7 +40,7 @@ namespace Java.Util
         Minute = 12,
     }
 
-    public class TimeZone : Java.Lang.Object
+    public partial class TimeZone : Java.Lang.Object
     {
         public static TimeZone Default { get { return new TimeZone(); } }
     }
@@ -52,7 +52,7 @@ namespace Java.Util
 
     public class Calendar : Java.Lang.Object
     {
-        protected System.DateTime m_Local = System.DateTime.Now;
+        protected System.DateTime m_Local = Android.Runtime.Host.Now;
 
         public Date Time { get { return new Date(TimeInMillis); } }
 

@@ -10,7 +10,6 @@ namespace Android.Database { class NamespaceMarker { } }
 namespace Android.Database.Sqlite { class NamespaceMarker { } }
 namespace Android.Gms.Common { class NamespaceMarker { } }
 namespace Android.Gms.Common.Apis { class NamespaceMarker { } }
-namespace Android.Gms.Gcm { class NamespaceMarker { } }
 namespace Android.Gms.Plus { class NamespaceMarker { } }
 namespace Android.Graphics.Drawables { class NamespaceMarker { } }
 namespace Android.Graphics.Drawables.Shapes { class NamespaceMarker { } }

@@ -11,11 +11,36 @@ namespace WelvaFen
         private const string TAG = "UserUtils";
 
         private const string IsRegisteredPref = "IsRegistered";
+        private const string MyTimeZonePref = "MyTimeZone";
 
         public static User User
         {
             get { return UserManager.GetUser(); }
             set { UserManager.SaveUser(value); }
+        }
+
+        public static string GetPhoneNumber()
+        {
+            return User.PhoneNumber;
+        }
+
+        /// <summary>
+        /// The time zone the server knows for the user, in hours from UTC; -100, the unknown time zone, when the
+        /// user hides it and hidden ones are asked for.
+        /// </summary>
+        public static double GetMyTimeZone(bool hiddenAsUnknown)
+        {
+            if (hiddenAsUnknown && User.IsTimeZoneHidden)
+            {
+                return -100d;
+            }
+            return SharedPrefsManager.GetPrefsDouble(MyTimeZonePref, System.TimeZoneInfo.Local.GetUtcOffset(System.DateTime.Now).TotalHours);
+        }
+
+        public static void SaveMyTimeZone(double timeZone)
+        {
+            Logger.i(TAG, "SaveMyTimeZone: " + timeZone);
+            SharedPrefsManager.SavePrefsDouble(MyTimeZonePref, timeZone);
         }
 
         public static bool IsRegistered()

@@ -14,7 +14,6 @@ using Android.Net;
 
 using WelvaFen.Helpers;
 
-using WelvaFen.DBAccessLayer;
 
 namespace WelvaFen.Logics.Calendar
 {

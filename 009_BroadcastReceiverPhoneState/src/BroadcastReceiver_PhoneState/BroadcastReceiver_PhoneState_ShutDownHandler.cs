@@ -2,7 +2,7 @@ using Android.Content;
 using WelvaFen.Helpers;
 using WelvaFen.Logics.MyProfile;
 using SharedCommuncationObjects;
-using static WelvaFen.Logics.MyProfile.UserUtils;
+using static WelvaFen.UserUtils;
 
 namespace WelvaFen.PhoneState
 {

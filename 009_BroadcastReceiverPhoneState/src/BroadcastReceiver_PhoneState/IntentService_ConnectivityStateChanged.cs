@@ -1,7 +1,7 @@
 using Android.App;
 using Android.Content;
 using WelvaFen.DAL;
-using WelvaFen.Global;
+using static WelvaFen.Global;
 using WelvaFen.Helpers;
 using WelvaFen.Logics.MyProfile;
 using System;
@@ -31,7 +31,7 @@ namespace WelvaFen.PhoneState
                     fsSender.SendOnlyIfUpdated = true;
                     fsSender.SendFullState();
 
-                    PendingActions.SendAll(this, false);
+                    Global.PendingActions.SendAll(this, false);
 
                     double curTimeZoneOffset = System.TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalHours;
                     if (Math.Abs(UserUtils.GetMyTimeZone(false) - curTimeZoneOffset) > 0.0001)

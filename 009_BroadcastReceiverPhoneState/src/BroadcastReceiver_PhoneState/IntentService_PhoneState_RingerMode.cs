@@ -38,7 +38,7 @@ namespace WelvaFen.PhoneState
         {
             Logger.i(TAG, "UpdateLocalDb Started");
 
-            m_User.PhoneRingerMode = ringerMode;
+            m_User.PhoneRingerMode = (SharedCommuncationObjects.PhoneRingerMode)ringerMode;
             m_User.LastRecordDate = System.DateTime.Now;
             UserUtils.User = m_User;
             MyProfileCallbacksUpdater.Update_MyProfilePropertiesWereUpdated();

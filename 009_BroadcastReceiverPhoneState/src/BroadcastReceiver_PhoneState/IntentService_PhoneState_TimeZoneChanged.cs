@@ -5,7 +5,7 @@ using Java.Util;
 using WelvaFen.Helpers;
 using WelvaFen.Logics.MyProfile;
 using SharedCommuncationObjects;
-using static WelvaFen.Logics.MyProfile.UserUtils;
+using static WelvaFen.UserUtils;
 
 namespace WelvaFen.PhoneState
 {

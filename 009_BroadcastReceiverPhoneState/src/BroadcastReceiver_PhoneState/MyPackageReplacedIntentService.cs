@@ -12,10 +12,10 @@ using WelvaFen.Logics.Registration;
 using WelvaFen.PhoneState;
 using SharedCommuncationObjects;
 using Java;
-using WelvaFen.Global;
+using static WelvaFen.Global;
 using WelvaFen.Logics.MyProfile;
 using WelvaFen.DAL;
-using static WelvaFen.Logics.MyProfile.UserUtils;
+using static WelvaFen.UserUtils;
 
 namespace WelvaFen.PhoneState
 {
@@ -112,7 +112,8 @@ namespace WelvaFen.PhoneState
             Logger.i(TAG, "RestoreWelvaFenContact Started");
             if (WelvaFenDB_WelvaFenContacts.IsWelvaFenContactsListEmpty() || SharedPrefsManager.GetInt(VersionCodeConst) < 131)
             {
-                var latestCalls = CommuncationsWithContactsLogics_Calls.GetLatestPhoneCalls_Numbers(context);
+                long lastCallDate = 0;
+                var latestCalls = CommuncationsWithContactsLogics_Calls.GetLatestPhoneCalls(context, true, ref lastCallDate).ConvertAll(c => c.NormalizedPhoneNum);
                 ContactsLogics_SyncProcess.SyncContacts(context, UserUtils.User.PhoneNumber, UserUtils.User.Region, latestCalls);
                 Intent broadcastIntent = new Intent("WelvaFen.SyncCompletedRestartReceiver");
                 context.SendBroadcast(broadcastIntent);

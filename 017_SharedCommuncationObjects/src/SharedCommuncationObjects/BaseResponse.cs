@@ -20,6 +20,16 @@ namespace SharedCommuncationObjects
         public string OperationComment { get; set; }
 
         public RegisterInfo RegisterInfo { get; set; }
+
+        public static BaseResponse CreateBaseResponse(bool succeeded, string operationComment = null, RegisterInfo registerInfo = null)
+        {
+            return new BaseResponse
+            {
+                Status = succeeded ? ResponseStatus.OK : ResponseStatus.Failure,
+                OperationComment = operationComment,
+                RegisterInfo = registerInfo
+            };
+        }
     }
 
     public class BaseResponse<T> : BaseResponse

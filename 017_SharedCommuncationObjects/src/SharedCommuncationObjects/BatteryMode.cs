@@ -8,5 +8,6 @@ namespace SharedCommuncationObjects
 
         Battery_Ok = Normal,
         Battery_Low = Low,
+        LowBattery = Low,
     }
 }

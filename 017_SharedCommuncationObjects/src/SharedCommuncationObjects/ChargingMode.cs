@@ -7,5 +7,7 @@ namespace SharedCommuncationObjects
         Charging,
 
         Not_Charging = NotCharging,
+        Connected = Charging,
+        Disconnected = NotCharging,
     }
 }

@@ -10,5 +10,9 @@ namespace SharedCommuncationObjects
         Call_On = Busy,
         No_conversation = Free,
         On = Busy,
+        InConversation = Busy,
+        Conversation = Busy,
+        NotInConversation = Free,
+        NoConversation = Free,
     }
 }

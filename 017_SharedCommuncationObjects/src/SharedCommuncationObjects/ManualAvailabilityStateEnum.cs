@@ -14,8 +14,9 @@ namespace SharedCommuncationObjects
         Driving = Orange,
         InMeeting = Red,
 
+        Busy = Orange,
+
         // states of the older app that the states of this one do not carry
-        Busy = 4,
         BusyCanWait = 5,
         Text = 6,
         whitout_sound = 7,

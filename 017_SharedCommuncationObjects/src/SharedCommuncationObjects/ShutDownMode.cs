@@ -9,5 +9,7 @@ namespace SharedCommuncationObjects
         Phone_On = PhoneOn,
         On = PhoneOff,
         Off = PhoneOn,
+        BackToLife = PhoneOn,
+        ShutDown = PhoneOff,
     }
 }

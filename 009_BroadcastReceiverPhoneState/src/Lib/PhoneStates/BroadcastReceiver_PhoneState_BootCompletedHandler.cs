@@ -6,15 +6,12 @@ using Android.Content;
 using Android.OS;
 using Android.Runtime;
 
-using S = WelvaFen.DAL.WelvaFenDB_States;
 using WelvaFen.DAL.Models;
-using WelvaFen.Global;
+using static WelvaFen.Global;
 using WelvaFen.Logics;
-using WelvaFen.Global.ServerAccessLayer.States;
 using C = SharedCommuncationObjects;
 using WelvaFen.Logics.MyProfile;
 using WelvaFen.Helpers;
-using WelvaFen.Logics.MyWidget;
 using WelvaFen.Logics.BusinessPopup;
 
 namespace WelvaFen.PhoneState

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using WelvaFen.Global.ServerAccessLayer;
 using A = Android;
 using Android.App;
 using Android.Content;
@@ -232,7 +231,7 @@ namespace WelvaFen.Logics.PhoneStates.PhoneState
 
             // Update server
             StateByBitsRequest stateByBitsRequest = UserUtils.User.GetStateByBitsRequest(ctx, true, isInVoipConversation);
-            MyFullState.SendMyFullStateToServer(ctx, stateByBitsRequest);
+            Global.ServerAccessLayer.MyFullState.SendMyFullStateToServer(ctx, stateByBitsRequest);
 
             Logger.i(TAG, "SendIsInVoipConversationToDB Finished");
         }
@@ -367,7 +366,7 @@ namespace WelvaFen.Logics.PhoneStates.PhoneState
 
             // Update server
             StateByBitsRequest stateByBitsRequest = UserUtils.User.GetStateByBitsRequest(ctx, true, isInVoipConversation);
-            MyFullState.SendMyFullStateToServer(ctx, stateByBitsRequest);
+            Global.ServerAccessLayer.MyFullState.SendMyFullStateToServer(ctx, stateByBitsRequest);
 
             Logger.i(TAG, "SendIsInVoipConversationToDB Finished");
         }

@@ -14,11 +14,9 @@ using Java.Util;
 
 using WelvaFen.DB;
 using WelvaFen.Helpers;
-using WelvaFen.Resource;
 
 using SharedCommuncationObjects;
 
-using WelvaFen.Logics.WelvaFenAccessWebService;
 
 namespace WelvaFen.Logics.Calendar
 {

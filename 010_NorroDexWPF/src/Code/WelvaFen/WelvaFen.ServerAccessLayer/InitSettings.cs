@@ -41,6 +41,12 @@ namespace WelvaFen
             return string.IsNullOrEmpty(movedTo) ? m_Settings[ServerAddressSetting] : movedTo;
         }
 
+        public bool getBooleanValue(string settingName)
+        {
+            string value;
+            return m_Settings.TryGetValue(settingName, out value) && bool.Parse(value);
+        }
+
         public void SetServerAddressToWhichTheAppMoved(string serverAddress)
         {
             Logger.i(TAG, "SetServerAddressToWhichTheAppMoved: " + serverAddress);

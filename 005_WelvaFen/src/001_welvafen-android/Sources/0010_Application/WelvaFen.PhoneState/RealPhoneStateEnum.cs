@@ -4,6 +4,7 @@ namespace WelvaFen.PhoneState
 	{
 		Idle,
 		OffHook,
-		Ringing
+		Ringing,
+		Offhook = OffHook
 	}
 }
