@@ -51,6 +51,8 @@ namespace Android.App
                 {
                     OnHandleIntent(intent);
                 }
+                // an intent service stops when it has handled its intents
+                StopSelf();
             });
             return StartCommandResult.NotSticky;
         }

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Android.Runtime;
 using Xunit;
 
@@ -9,6 +11,18 @@ namespace WelvaFen.Tests
     /// <summary>A fresh phone for each test: its own data folder and database file.</summary>
     public static class TestDevice
     {
+        /// <summary>What the app keeps in memory of the user and its phones is gone, as when its process starts again.</summary>
+        public static void RestartApp()
+        {
+            var flags = BindingFlags.Static | BindingFlags.NonPublic;
+            typeof(WelvaFen.DB.UserManager).GetField("s_User", flags).SetValue(null, null);
+            foreach (var field in typeof(WelvaFen.DB.User).GetFields(flags).Where(f => f.Name.StartsWith("_")))
+            {
+                field.SetValue(null, null);
+            }
+            typeof(WelvaFen.Logics.Contacts.PhoneNumbersLogics).GetField("m_MobileNumbersDictionary", flags).SetValue(null, null);
+        }
+
         public static string Reset()
         {
             var dir = Path.Combine(Path.GetTempPath(), "welvafen-tests", Path.GetRandomFileName());
@@ -16,6 +30,7 @@ namespace WelvaFen.Tests
             Host.DataDir = dir;
             Host.IsConnected = true;
             WelvaFen.DAL.WelvaFenDB.s_DBPath = Path.Combine(dir, "WELVAFENdata.db3");
+            RestartApp();
             return dir;
         }
     }
