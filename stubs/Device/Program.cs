@@ -75,6 +75,7 @@ namespace WelvaFen.Device
             Host.Screen = Console.Out;
             Host.LogCat = logcat ? Console.Error : new StreamWriter(Path.Combine(data, "logcat.txt"), true) { AutoFlush = true };
             Host.MainThreadId = Environment.CurrentManagedThreadId;
+            Host.WaitsForThreadPool = true;
 
             // the manifest's application: the class with [Application] (found by the attribute's name)
             var appType = Host.AppAssembly.GetTypes().FirstOrDefault(t => typeof(Application).IsAssignableFrom(t)

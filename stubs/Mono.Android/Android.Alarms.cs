@@ -170,11 +170,31 @@ namespace Android.Runtime
             }
         }
 
+        /// <summary>Whether Settle also waits for the work the app hands to the thread pool, which the device does not
+        /// track one by one: it waits (20 seconds at most) until no pool thread is busy. The device program sets it.</summary>
+        public static bool WaitsForThreadPool;
+
+        static void WaitForThreadPool()
+        {
+            for (int i = 0; i < 400 && WaitsForThreadPool; i++)
+            {
+                int maxWorkers, maxIo, freeWorkers, freeIo;
+                System.Threading.ThreadPool.GetMaxThreads(out maxWorkers, out maxIo);
+                System.Threading.ThreadPool.GetAvailableThreads(out freeWorkers, out freeIo);
+                if (System.Threading.ThreadPool.PendingWorkItemCount == 0 && maxWorkers - freeWorkers == 0)
+                {
+                    return;
+                }
+                System.Threading.Thread.Sleep(50);
+            }
+        }
+
         /// <summary>Runs the work that is waiting (background work, then the main thread's queue) until none is left.</summary>
         public static void Settle()
         {
             while (true)
             {
+                WaitForThreadPool();
                 WaitForBackgroundWork();
                 RunMainQueue();
                 bool idle;

@@ -139,7 +139,7 @@ namespace Android.Runtime
 
         public static readonly List<Android.Media.AudioManager.IOnAudioFocusChangeListener> AudioFocusListeners = new List<Android.Media.AudioManager.IOnAudioFocusChangeListener>();
 
-        /// <summary>Another app (a VoIP call, music) takes or gives back the audio: the holders of the focus are told.</summary>
+        /// <summary>Another app (a VoIP call, music) takes or gives back the audio: the holders of the focus are told, each on a thread of its own.</summary>
         public static void ChangeAudioFocus(Android.Media.AudioFocus focusChange)
         {
             Android.Media.AudioManager.IOnAudioFocusChangeListener[] listeners;
@@ -149,7 +149,7 @@ namespace Android.Runtime
             }
             foreach (var listener in listeners)
             {
-                listener.OnAudioFocusChange(focusChange);
+                RunInBackground(() => listener.OnAudioFocusChange(focusChange));
             }
         }
     }
@@ -188,7 +188,7 @@ namespace Android.Media
     public enum OutputFormat { Default = 0 }
     public enum AudioEncoder { Default = 0 }
 
-    /// <summary>A recorder that can only find out whether the microphone is free: it is not while another app's call holds it.</summary>
+    /// <summary>A recorder that can only find out whether the microphone is free (Host.IsMicrophoneBusy).</summary>
     public class MediaRecorder : Java.Lang.Object
     {
         public void SetAudioSource(AudioSource source) { }
@@ -198,7 +198,7 @@ namespace Android.Media
 
         public void Prepare()
         {
-            if (Host.AudioMode == Mode.InCommunication)
+            if (Host.IsMicrophoneBusy)
             {
                 throw new Java.IO.IOException("the microphone is in use");
             }
@@ -361,5 +361,6 @@ namespace Android.Runtime
     public static partial class Host
     {
         public static Android.Media.Mode AudioMode = Android.Media.Mode.Normal;
+        public static bool IsMicrophoneBusy;
     }
 }

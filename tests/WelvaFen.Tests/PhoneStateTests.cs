@@ -90,6 +90,106 @@ namespace WelvaFen.Tests
             Assert.Equal(before, m_Server.Store.GetUser(Me).State?.UpdateDate);
         }
 
+        static void WaitUntil(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+            {
+                System.Threading.Thread.Sleep(50);
+            }
+            Assert.True(condition());
+        }
+
+        [Fact]
+        public void BootSendsTheStateAndStartsTheWatchers()
+        {
+            RegisteredPhone();
+            Broadcast(Intent.ActionShutdown);
+            Assert.True(ServerState().HasFlag(States.IsPhoneOff));
+
+            Broadcast(Intent.ActionBootCompleted);
+
+            Assert.False(ServerState().HasFlag(States.IsPhoneOff));
+            WaitUntil(() => Host.AudioFocusListeners.Count == 1);
+            DeviceData.AddContact("Erin", "202-555-0190");
+            Host.Settle();
+            Assert.True(SharedPrefsManager.GetBoolean("ischanges"));
+        }
+
+        [Fact]
+        public void BackOnlineThePendingCrunchAndTheNewTimeZoneAreSent()
+        {
+            RegisteredPhone();
+            UserUtils.SaveMyTimeZone(9.5);
+            Host.IsConnected = false;
+            var offline = Global.ServerAccessLayer.Crunch.AddCrunch(Application.Context, "+12025550102");
+            Assert.Equal("ConnectionProblem", offline.OperationComment);
+            WaitUntil(() => WelvaFen.DAL.WelvaFenDB_AutomaticStates.GetAllAutomaticStates().Count == 1);
+
+            Host.IsConnected = true;
+            Broadcast(Android.Net.ConnectivityManager.ConnectivityAction);
+
+            var crunch = m_Server.Store.Crunches().Single();
+            Assert.Equal("+12025550102", crunch.TargetCrunchPhoneNumber);
+            Assert.Empty(WelvaFen.DAL.WelvaFenDB_AutomaticStates.GetAllAutomaticStates());
+            var offset = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalHours;
+            Assert.Equal(offset, m_Server.Store.GetUser(Me).TimeZone);
+            Assert.Equal(offset, UserUtils.GetMyTimeZone(false));
+        }
+
+        [Fact]
+        public void AnUpgradeSendsTheServerWhatItKeepsOfThePhone()
+        {
+            RegisteredPhone();
+            Host.VersionCode = 7;
+            var tokenBefore = m_Server.Store.TokenOf(Me);
+
+            Broadcast(Intent.ActionMyPackageReplaced);
+            WaitUntil(() => SharedPrefsManager.GetBoolean(MyPackageReplacedIntentService.AsyncPackageUpdateConst));
+
+            var user = m_Server.Store.GetUser(Me);
+            Assert.NotEqual(tokenBefore, m_Server.Store.TokenOf(Me));
+            Assert.Equal(7, user.AppVersion);
+            Assert.Equal(DeviceData.AndroidId, user.AndroidId);
+            Assert.Equal(Android.Gms.Gcm.GoogleCloudMessaging.GetInstance(Application.Context).Register(), user.GcmRegistrationId);
+            Assert.Equal(TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalHours, user.TimeZone);
+            Host.VersionCode = 1;
+        }
+
+        [Fact]
+        public void AVoipCallOfAnotherAppIsAConversation()
+        {
+            RegisteredPhone();
+            Broadcast(Intent.ActionBootCompleted);
+            WaitUntil(() => Host.AudioFocusListeners.Count == 1);
+
+            Host.AudioMode = Android.Media.Mode.InCommunication;
+            Host.ChangeAudioFocus(Android.Media.AudioFocus.LossTransient);
+            WaitUntil(() => ServerState().HasFlag(States.IsInConversation));
+
+            Host.AudioMode = Android.Media.Mode.Normal;
+            WaitUntil(() => !ServerState().HasFlag(States.IsInConversation));
+        }
+
+        [Fact]
+        public void AnEventOfASyncedCalendarSetsTheStateWhileItLasts()
+        {
+            RegisteredPhone();
+            var work = DeviceData.AddCalendar("Work", "ann@example.com");
+            DeviceData.AddCalendar("Home", "ann@example.com");
+            WelvaFenSharedPreferences.SetSyncingCalendars(work.ToString());
+            DeviceData.AddEvent(work, "Board meeting", Host.Now.AddMinutes(10), Host.Now.AddMinutes(40));
+            WelvaFen.DB.User.UserText = "hello";
+            Broadcast(Intent.ActionBootCompleted);
+            Assert.Equal("hello", m_Server.Store.GetUser(Me).State.StateText);
+
+            WaitUntil(() => Host.Alarms().Count(a => a.Operation.Intent.Action == "calendarEvent") == 2);
+            Host.AdvanceClock(TimeSpan.FromMinutes(11));
+            WaitUntil(() => m_Server.Store.GetUser(Me).State.StateText.EndsWith("Calendar event"));
+
+            Host.AdvanceClock(TimeSpan.FromMinutes(30));
+            WaitUntil(() => m_Server.Store.GetUser(Me).State.StateText == "hello");
+        }
+
         [Theory]
         [InlineData("android.intent.action.PHONE_STATE", "BroadcastReceiver_PhoneState_ConversationHandler")]
         [InlineData("android.intent.action.QUICKBOOT_POWEROFF", "BroadcastReceiver_PhoneState_ShutDownHandler")]

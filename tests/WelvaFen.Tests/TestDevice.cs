@@ -20,6 +20,7 @@ namespace WelvaFen.Tests
             {
                 field.SetValue(null, null);
             }
+            Global.PendingActions = new WelvaFen.PhoneState.PendingActions();
             typeof(WelvaFen.Logics.Contacts.PhoneNumbersLogics).GetField("m_MobileNumbersDictionary", flags).SetValue(null, null);
         }
 
@@ -29,6 +30,11 @@ namespace WelvaFen.Tests
             Directory.CreateDirectory(dir);
             Host.DataDir = dir;
             Host.IsConnected = true;
+            Host.AudioFocusListeners.Clear();
+            foreach (var alarm in Host.Alarms())
+            {
+                Host.CancelAlarm(alarm.Operation);
+            }
             WelvaFen.DAL.WelvaFenDB.s_DBPath = Path.Combine(dir, "WELVAFENdata.db3");
             RestartApp();
             return dir;
