@@ -19,7 +19,7 @@ namespace Android.Content
         public string Permission { get; set; }
     }
 
-    public abstract class BroadcastReceiver : Java.Lang.Object
+    public abstract partial class BroadcastReceiver : Java.Lang.Object
     {
         public abstract void OnReceive(Context context, Intent intent);
     }

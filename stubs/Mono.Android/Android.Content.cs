@@ -46,6 +46,7 @@ namespace Android.Content
                 case VibratorService: return new Android.OS.Vibrator();
                 case AudioService: return new Android.Media.AudioManager();
                 case AlarmService: return new Android.App.AlarmManager();
+                case NotificationService: return new Android.App.NotificationManager();
                 default: return null;
             }
         }

@@ -1,5 +1,5 @@
-// Stand-in for the Android host (Mono.Android): a minimal Handler (the one a ContentObserver may be given);
-// what it is posted runs as the device's background work (Host.RunInBackground).
+// Stand-in for the Android host (Mono.Android): Handler. A handler of the main looper runs what it is posted
+// on the main thread's queue; any other runs it as the device's background work (Host.RunInBackground).
 using System;
 using Android.Runtime;
 
@@ -18,8 +18,20 @@ namespace Android.OS
 
         public bool Post(Action action)
         {
-            Host.RunInBackground(action);
+            if (Looper == Looper.MainLooper)
+            {
+                Host.PostToMainThread(action);
+            }
+            else
+            {
+                Host.RunInBackground(action);
+            }
             return true;
+        }
+
+        public bool Post(Java.Lang.IRunnable runnable)
+        {
+            return Post(runnable.Run);
         }
     }
 }

@@ -274,7 +274,7 @@ namespace Java.Lang
         public Class Class { get { return new Class(GetType()); } }
     }
 
-    public class Class : Object
+    public partial class Class : Object
     {
         public Class(System.Type type) { Type = type; }
 

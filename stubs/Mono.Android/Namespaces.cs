@@ -23,7 +23,6 @@ namespace Android.Provider { class NamespaceMarker { } }
 namespace Android.Renderscripts { class NamespaceMarker { } }
 namespace Android.Runtime { class NamespaceMarker { } }
 namespace Android.Support.V13.App { class NamespaceMarker { } }
-namespace Android.Support.V4.App { class NamespaceMarker { } }
 namespace Android.Support.V4.Content { class NamespaceMarker { } }
 namespace Android.Support.V4.View { class NamespaceMarker { } }
 namespace Android.Support.V4.Widget { class NamespaceMarker { } }

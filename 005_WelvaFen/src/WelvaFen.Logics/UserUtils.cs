@@ -13,6 +13,12 @@ namespace WelvaFen
         private const string IsRegisteredPref = "IsRegistered";
         private const string MyTimeZonePref = "MyTimeZone";
 
+        /// <summary>
+        /// Whether the app's data is up to date with the installed version (no package update waits for its logic);
+        /// the main screen sets it when it starts.
+        /// </summary>
+        public static bool IsApplicatioWaitingForUpdateLogicToBeCompleted { get; set; } = true;
+
         public static User User
         {
             get { return UserManager.GetUser(); }

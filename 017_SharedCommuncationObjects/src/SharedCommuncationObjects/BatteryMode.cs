@@ -9,5 +9,6 @@ namespace SharedCommuncationObjects
         Battery_Ok = Normal,
         Battery_Low = Low,
         LowBattery = Low,
+        HibernateWhenLowBattery = Low,
     }
 }

@@ -14,5 +14,6 @@ namespace SharedCommuncationObjects
         Conversation = Busy,
         NotInConversation = Free,
         NoConversation = Free,
+        DoNotDisturb = Busy,
     }
 }

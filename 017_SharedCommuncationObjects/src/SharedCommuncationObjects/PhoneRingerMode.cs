@@ -7,5 +7,7 @@ namespace SharedCommuncationObjects
         Normal = 2,
         SoundOn = Normal,
         Ring = Normal,
+        RingerModeSilent = Silent,
+        RingerModeVibrate = Vibrate,
     }
 }

@@ -11,5 +11,6 @@ namespace SharedCommuncationObjects
         Off = PhoneOn,
         BackToLife = PhoneOn,
         ShutDown = PhoneOff,
+        Normal = PhoneOn,
     }
 }

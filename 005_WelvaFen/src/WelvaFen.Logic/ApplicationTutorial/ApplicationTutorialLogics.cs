@@ -155,6 +155,99 @@ namespace WelvaFen.Logics.ApplicationTutorial
             ApplicationTutorialSharedPreferences.SetNumberOfTimesOpenedTheApp(0);
         }
 
+        // the tips of the tutorial notifications: 0 while a tip is still to be shown, 1 once it was shown
+        const int MAXIMAL_NUMBER_OF_WELVAFEN_TIPS = 5;
+
+        public int GetMaximalNumberOfWelvaFenTips()
+        {
+            return MAXIMAL_NUMBER_OF_WELVAFEN_TIPS;
+        }
+
+        public int GetNumberOfNextWelvaFenTipIncreaseAndSave()
+        {
+            int numberOfNextTip = ApplicationTutorialSharedPreferences.GetNumberOfWelvaFenTipsShown() + 1;
+            ApplicationTutorialSharedPreferences.SetNumberOfWelvaFenTipsShown(numberOfNextTip);
+            return numberOfNextTip;
+        }
+
+        public void SetIsContactUpdatedNeeded(bool isNeeded)
+        {
+            SetIsFirstTimeSilentModeNeeded(isNeeded);
+            SetIsFirstTimeVibrateModeNeeded(isNeeded);
+            SetIsFirstTimeInConversationNeeded(isNeeded);
+            SetIsFirstTimeLowBatteryNeeded(isNeeded);
+        }
+
+        public int GetIsFirstTimeSilentModeNeeded()
+        {
+            return m_IsTutorialTurnedOn ? ApplicationTutorialSharedPreferences.GetTipShown("SilentMode") : 1;
+        }
+
+        public void SetIsFirstTimeSilentModeNeeded(bool isNeeded)
+        {
+            ApplicationTutorialSharedPreferences.SetTipShown("SilentMode", !isNeeded);
+        }
+
+        public int GetIsFirstTimeVibrateModeNeeded()
+        {
+            return m_IsTutorialTurnedOn ? ApplicationTutorialSharedPreferences.GetTipShown("VibrateMode") : 1;
+        }
+
+        public void SetIsFirstTimeVibrateModeNeeded(bool isNeeded)
+        {
+            ApplicationTutorialSharedPreferences.SetTipShown("VibrateMode", !isNeeded);
+        }
+
+        public int GetIsFirstTimeInConversationNeeded()
+        {
+            return m_IsTutorialTurnedOn ? ApplicationTutorialSharedPreferences.GetTipShown("InConversation") : 1;
+        }
+
+        public void SetIsFirstTimeInConversationNeeded(bool isNeeded)
+        {
+            ApplicationTutorialSharedPreferences.SetTipShown("InConversation", !isNeeded);
+        }
+
+        public int GetIsFirstTimeLowBatteryNeeded()
+        {
+            return m_IsTutorialTurnedOn ? ApplicationTutorialSharedPreferences.GetTipShown("LowBattery") : 1;
+        }
+
+        public void SetIsFirstTimeLowBatteryNeeded(bool isNeeded)
+        {
+            ApplicationTutorialSharedPreferences.SetTipShown("LowBattery", !isNeeded);
+        }
+
+        public int GetIsFirstTimeInPopupNotCrunchedNeeded()
+        {
+            return m_IsTutorialTurnedOn ? ApplicationTutorialSharedPreferences.GetTipShown("InPopupNotCrunched") : 1;
+        }
+
+        public void SetIsFirstTimeInPopupNotCrunchedNeeded(bool isNeeded)
+        {
+            ApplicationTutorialSharedPreferences.SetTipShown("InPopupNotCrunched", !isNeeded);
+        }
+
+        public int GetIsFirstTimeCrunchCameBackNeeded()
+        {
+            return m_IsTutorialTurnedOn ? ApplicationTutorialSharedPreferences.GetTipShown("CrunchCameBack") : 1;
+        }
+
+        public void SetIsFirstTimeCrunchCameBackNeeded(bool isNeeded)
+        {
+            ApplicationTutorialSharedPreferences.SetTipShown("CrunchCameBack", !isNeeded);
+        }
+
+        public int GetIsFirstTimeIWasCrunchedNeeded()
+        {
+            return m_IsTutorialTurnedOn ? ApplicationTutorialSharedPreferences.GetTipShown("IWasCrunched") : 1;
+        }
+
+        public void SetIsFirstTimeIWasCrunchedNeeded(bool isNeeded)
+        {
+            ApplicationTutorialSharedPreferences.SetTipShown("IWasCrunched", !isNeeded);
+        }
+
 
 
 	}

@@ -26,6 +26,12 @@ namespace WelvaFen.Logics.ApplicationTutorial
         public static bool GetIsFirstCrunchClick() { return SharedPrefsManager.GetBoolean(IsFirstCrunchClick, true); }
         public static void SetIsFirstCrunchClick(bool value) { SharedPrefsManager.SaveBooleanPrefs(IsFirstCrunchClick, value); }
 
+        public static int GetTipShown(string tip) { return SharedPrefsManager.GetInt("TipShown_" + tip); }
+        public static void SetTipShown(string tip, bool isShown) { SharedPrefsManager.SaveIntPrefs("TipShown_" + tip, isShown ? 1 : 0); }
+
+        public static int GetNumberOfWelvaFenTipsShown() { return SharedPrefsManager.GetInt("NumberOfWelvaFenTipsShown"); }
+        public static void SetNumberOfWelvaFenTipsShown(int value) { SharedPrefsManager.SaveIntPrefs("NumberOfWelvaFenTipsShown", value); }
+
         public static int GetNumberOfTimesOpenedTheApp() { return WelvaFenSharedPreferences.GetNumberOfTimesOpenedTheApp(); }
         public static void SetNumberOfTimesOpenedTheApp(int value) { WelvaFenSharedPreferences.SetNumberOfTimesOpenedTheApp(value); }
     }

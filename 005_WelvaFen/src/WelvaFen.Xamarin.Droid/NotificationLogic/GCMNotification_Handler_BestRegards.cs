@@ -3,11 +3,10 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Media;
 using Android.App;
-using WelvaFen.Shared.Models;
+using WelvaFen.DAL.Models;
 using Android.Support.V4.App;
 using Android.Widget;
 using WelvaFen.Logics.Contacts;
-using Shared;
 using Mindscape.Raygun4Net;
 
 namespace WelvaFen.Notifications

@@ -45,7 +45,7 @@ namespace WelvaFen.Notifications
                     view.SetTextViewText(Resource.Id.title, contact.DisplayName);
                     view.SetTextViewText(Resource.Id.tvCrunchMessage, Application.Context.Resources.GetString(Resource.String.HasJoinedWelvaFen));
 
-                    var pendingIntent = GCMAndStatusBarNotification_BaseHandler.CreateIntentToApplication(context, "userAdded", normalizedPhoneNumber);
+                    var pendingIntent = GCMAndStatusBarNotification_BaseHandler.CreateIntentToApplication(context, "userAdded", normalizedPhoneNumber, null);
 
                     var notification = new NotificationCompat.Builder(context)
                           .SetSmallIcon(Resource.Drawable.icon_welvafen)
@@ -68,7 +68,7 @@ namespace WelvaFen.Notifications
             catch (Exception ex)
             {
                 if (RaygunClient.Current != null)
-                    RaygunClient.Current.SendInBackground(ex, Global.Resources.DefaultRayGunArguments);
+                    RaygunClient.Current.SendInBackground(ex, Helpers.Raygun.DefaultRayGunArguments);
             }
         }
 

@@ -4,7 +4,6 @@ using Android.OS;
 using SharedCommuncationObjects;
 using WelvaFen.Notifications;
 using WelvaFen.Helpers;
-using WelvaFen.BackgroundServices;
 
 namespace WelvaFen
 {

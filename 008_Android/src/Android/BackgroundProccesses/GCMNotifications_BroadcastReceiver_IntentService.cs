@@ -8,7 +8,6 @@ using System.Linq;
 using WelvaFen.Notifications;
 using WelvaFen.Helpers;
 using Java.Lang;
-using WelvaFen.C2DM_Messaging;
 
 namespace WelvaFen
 {

@@ -15,5 +15,8 @@ namespace SharedCommuncationObjects._3RdPartyCommunication
         SyncContacts = 10,
         MessageWithUrl = 11,
         ResyncBusinessNumbers = 12,
+
+        // the name the older callers use
+        IWasCrunchedByContact = Crunched,
     }
 }

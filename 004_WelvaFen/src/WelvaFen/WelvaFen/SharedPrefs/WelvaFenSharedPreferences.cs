@@ -36,6 +36,8 @@ namespace WelvaFen
         public static bool GetNeedToResyncBusinessNumbers() { return SharedPrefsManager.GetBoolean(NeedToResyncBusinessNumbers, true); }
         public static void SetNeedToResyncBusinessNumbers(bool value) { SharedPrefsManager.SaveBooleanPrefs(NeedToResyncBusinessNumbers, value); }
 
+        public static bool GetIsDisplayToastWhenContactUpdateReceivedEnabled() { return SharedPrefsManager.GetBoolean("IsDisplayToastWhenContactUpdateReceivedEnabled"); }
+
         public static bool GetIsDisplayNotificationWidget() { return SharedPrefsManager.GetBoolean(IsDisplayNotificationWidget); }
 
         /// <summary>The ids of the calendars whose events set the user's state, comma separated; empty when none.</summary>

@@ -8,6 +8,6 @@ namespace WelvaFen.Notifications
 {
 	enum NotificationType
 	{
-		YouWereCrunched, CrunchedFreeFinishedConversation, CrunchedFreeTurnPhoneOn
+		YouWereCrunched, CrunchedFreeFinishedConversation, CrunchedFreeTurnPhoneOn, BestRegards
 	}
 }

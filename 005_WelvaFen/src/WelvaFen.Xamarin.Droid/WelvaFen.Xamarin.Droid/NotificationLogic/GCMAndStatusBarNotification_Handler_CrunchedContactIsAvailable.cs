@@ -6,7 +6,7 @@ using Android.Media;
 using Android.Support.V4.App;
 using Android.App;
 using Android.Widget;
-using WelvaFen.Shared.Models;
+using WelvaFen.DAL.Models;
 using Mindscape.Raygun4Net;
 using WelvaFen.Logics.Contacts;
 
@@ -29,24 +29,24 @@ namespace WelvaFen.Notifications
 
         protected override void DoExtraSpecificWork(Contact contact)
         {
-            contact.CrunchedState = CrunchEnum.NotCrunched;
+            contact.CrunchedState = ContactCrunchStatus.NotCrunched;
             contact.ConversationMode = SharedCommuncationObjects.ConversationMode.NoConversation;
             contact.ShutPhone = SharedCommuncationObjects.ShutDownMode.Normal;
             // update contact crunch state - as the contact am not crunched anymore
-            var crunchedContacts = DAL.GetWelvaFenContactsByNormalizedPhoneNumber(contact.NormalizedPhoneNum);
+            var crunchedContacts = WelvaFen.DAL.WelvaFenDB_WelvaFenContacts.GetWelvaFenContactsByNormalizedPhoneNumber(contact.NormalizedPhoneNum);
             crunchedContacts.ForEach(x => x.IsCrunchedByMe = false);
-            DAL.UpdateWelvaFenContacts(crunchedContacts);
+            WelvaFen.DAL.WelvaFenDB_WelvaFenContacts.UpdateWelvaFenContacts(crunchedContacts);
 
             UpdateApplicationIfActive(crunchedContacts.Select(x => x.LookupKey).ToList(), false);
 
         }
 
-        protected override Shared.Contracts.NotificationType GetNotificationType()
+        protected override NotificationType GetNotificationType()
         {
             var stringType = intent.GetStringExtra("notificationType");
-            Shared.Contracts.NotificationType notificationType;
+            NotificationType notificationType;
             if (!Enum.TryParse(stringType, out notificationType))
-                notificationType = Shared.Contracts.NotificationType.BestRegards;
+                notificationType = NotificationType.BestRegards;
 
             return notificationType;
         }

@@ -5,7 +5,7 @@ using Android.Media;
 using Android.Support.V4.App;
 using Android.Widget;
 using WelvaFen.Logics.Contacts;
-using Shared;
+using WelvaFen.DAL.Models;
 using Java.IO;
 using Mindscape.Raygun4Net;
 
@@ -32,12 +32,12 @@ namespace WelvaFen.Notifications
         {
             // add the crunch
             var crunch = new Crunch(contact.NormalizedPhoneNum, DateTime.Now, CrunchType.ByContact, false, false);
-            await DAL.InsertCrunchToDbAsync(crunch);
+            await WelvaFen.DAL.WelvaFenDB_Crunches.InsertCrunchToDbAsync(crunch);
         }
 
-        protected override Shared.Contracts.NotificationType GetNotificationType()
+        protected override NotificationType GetNotificationType()
         {
-            return Shared.Contracts.NotificationType.YouWereCrunched;
+            return NotificationType.YouWereCrunched;
         }
 
         protected override NotificationPriority GetNotificationPriority()

@@ -11,9 +11,6 @@ using System;
 using System.Collections.Generic;
 using Contacts = Android.Provider.ContactsContract.Contacts;
 using Debug = System.Diagnostics.Debug;
-using WelvaFen.Shared_Logics;
-using WelvaFen.Data;
-using WelvaFen.LiveContacts;
 using WelvaFen.Logics.Contacts;
 
 namespace WelvaFen.Notifications
@@ -63,7 +60,7 @@ namespace WelvaFen.Notifications
             {
                 if (RaygunClient.Current != null)
                 {
-                    RaygunClient.Current.SendInBackground(ex, Global.Resources.DefaultRayGunArguments);
+                    RaygunClient.Current.SendInBackground(ex, Helpers.Raygun.DefaultRayGunArguments);
                 }
             }
         }
@@ -164,11 +161,11 @@ namespace WelvaFen.Notifications
 
         public static PendingIntent CreateIntentToApplication(Context context, string intentType, string message, Intent additionalIntent)
         {
-            var notIntent = new Intent(context, Global.s_MainActivityType);
+            var notIntent = new Intent(context, Logics.GlobalLogics.s_MainActivityType);
             notIntent.PutExtra("IntentType", intentType);
             notIntent.PutExtra("id", message);
             var stackBuilder = Android.Support.V4.App.TaskStackBuilder.Create(context);
-            stackBuilder.AddParentStack(Java.Lang.Class.FromType(Global.s_MainActivityType));
+            stackBuilder.AddParentStack(Java.Lang.Class.FromType(Logics.GlobalLogics.s_MainActivityType));
             stackBuilder.AddNextIntent(notIntent);
 
             var contactPendingIntent = stackBuilder.GetPendingIntent(0, (int)PendingIntentFlags.UpdateCurrent);
@@ -211,7 +208,7 @@ namespace WelvaFen.Notifications
                 {
                     if (RaygunClient.Current != null)
                     {
-                        RaygunClient.Current.SendInBackground(ex, Global.Resources.DefaultRayGunArguments);
+                        RaygunClient.Current.SendInBackground(ex, Helpers.Raygun.DefaultRayGunArguments);
                     }
                 }
                 return null;

@@ -1,4 +1,5 @@
 using System;
+using WelvaFen.Logics.Contacts;
 using Android.Content;
 using Android.Net;
 using Android.App;
@@ -30,7 +31,7 @@ namespace WelvaFen.Notifications
                 view.SetTextViewText(Resource.Id.title, title);
                 view.SetTextViewText(Resource.Id.tvMessage, message);
 
-                var pendingIntent = GCMAndStatusBarNotification_BaseHandler.CreateIntentToApplication(context, "simpleMassage", message);
+                var pendingIntent = GCMAndStatusBarNotification_BaseHandler.CreateIntentToApplication(context, "simpleMassage", message, null);
 
                 var notification = new NotificationCompat.Builder(context)
                       .SetSmallIcon(Resource.Drawable.icon_welvafen)
@@ -53,7 +54,7 @@ namespace WelvaFen.Notifications
             catch (Exception ex)
             {
                 if (RaygunClient.Current != null)
-                    RaygunClient.Current.SendInBackground(ex, Global.Resources.DefaultRayGunArguments);
+                    RaygunClient.Current.SendInBackground(ex, Helpers.Raygun.DefaultRayGunArguments);
             }
         }
 

@@ -1,4 +1,3 @@
-using WelvaFen.Resource;
 using Android.App;
 using WelvaFen.Logics.Contacts;
 using WelvaFen.Helpers;

@@ -2,7 +2,6 @@ using System;
 using Android.Content;
 using Android.Text;
 using WelvaFen.Helpers;
-using WelvaFen.MainForm;
 
 using SharedCommuncationObjects;
 using WelvaFen.Logics.ApplicationTutorial;
@@ -22,6 +21,11 @@ namespace WelvaFen.Notifications
 
 		protected Context m_Context;
 		protected Intent m_Intent;
+
+		// the names the older handlers use for the context, the intent and the contact-update broadcast
+		protected Context context { get { return m_Context; } }
+		protected Intent intent { get { return m_Intent; } }
+		protected const string broadcastUpdateContactString = IntentAction.WELVAFEN_UPDATE_CONTACT_MAINACTIVITY;
 		
 		private static int _notificationId = 0;
 		public static int NotificationId {

@@ -31,7 +31,8 @@ namespace WelvaFen.Notifications
 
             try
             {
-                var phoneNumbers = CommuncationsWithContactsLogics_Calls.GetLatestPhoneCalls_Numbers(m_Context);
+                long lastCallDate = 0;
+                var phoneNumbers = CommuncationsWithContactsLogics_Calls.GetLatestPhoneCalls(m_Context, true, ref lastCallDate).ConvertAll(c => c.NormalizedPhoneNum);
 
                 ContactsLogics_SyncProcess.SyncContacts(_context, UserUtils.User.PhoneNumber, UserUtils.User.Region, phoneNumbers);
 

@@ -1,5 +1,4 @@
 using Android.Content;
-using Global.ServerAccessLayer;
 
 using WelvaFen.Helpers;
 
@@ -22,7 +21,7 @@ namespace WelvaFen.Notifications
 			{
 				string token = m_Intent.GetStringExtra("message");
 
-				WelvaFenServer.UpdateToken(token);
+				Global.ServerAccessLayer.WelvaFenServer.UpdateToken(token);
 			}
 			catch (System.Exception e)
 			{

@@ -2,7 +2,6 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
-using WelvaFen.Logics.RealPhoneCallHandling;
 using WelvaFen.Logics.ApplicationTutorial;
 
 using WelvaFen.PhoneState;
@@ -35,7 +34,7 @@ namespace WelvaFen.Notifications
 			case "CrunchFromNotification":
 				break;
 			case "DontShowAgain":
-				var logic = ApplicationTutorialLogics.GetInstance(this);
+				var logic = ApplicationTutorialLogics.GetInstance();
 				logic.SetIsContactUpdatedNeeded(false);
 				break;
 			case "dismissNotification":

@@ -156,7 +156,7 @@ namespace WelvaFen.Notifications
             switch (changeInState)
             {
                 case RingerModeSilent:
-                    if (ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).GetIsFirstTimeSilentModeNeeded() == 1)
+                    if (ApplicationTutorial.ApplicationTutorialLogics.GetInstance().GetIsFirstTimeSilentModeNeeded() == 1)
                     {
                         Logger.i(TAG, "ShowNotificationFirstTimeContactUpdated Finished - GetIsFirstTimeSilentModeNeeded == 1");
                         return;
@@ -164,12 +164,12 @@ namespace WelvaFen.Notifications
                     else
                     {
                         cancelationString = cancelationString_NotificationFirstTimeContactUpdatedSilent;
-                        ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).SetIsFirstTimeSilentModeNeeded(false);
+                        ApplicationTutorial.ApplicationTutorialLogics.GetInstance().SetIsFirstTimeSilentModeNeeded(false);
                         messageToDisplay_BeginForm = context.Resources.GetString(Resource.String.firstTimeSilentMode);
                     }
                     break;
                 case RingerModeVibrate:
-                    if (ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).GetIsFirstTimeVibrateModeNeeded() == 1)
+                    if (ApplicationTutorial.ApplicationTutorialLogics.GetInstance().GetIsFirstTimeVibrateModeNeeded() == 1)
                     {
                         Logger.i(TAG, "ShowNotificationFirstTimeContactUpdated Finished - GetIsFirstTimeVibrateModeNeeded == 1");
                         return;
@@ -177,12 +177,12 @@ namespace WelvaFen.Notifications
                     else
                     {
                         cancelationString = cancelationString_NotificationFirstTimeContactUpdatedVibrate;
-                        ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).SetIsFirstTimeVibrateModeNeeded(false);
+                        ApplicationTutorial.ApplicationTutorialLogics.GetInstance().SetIsFirstTimeVibrateModeNeeded(false);
                         messageToDisplay_BeginForm = context.Resources.GetString(Resource.String.firstTimeVibrateMode);
                     }
                     break;
                 case InConversation:
-                    if (ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).GetIsFirstTimeInConversationNeeded() == 1)
+                    if (ApplicationTutorial.ApplicationTutorialLogics.GetInstance().GetIsFirstTimeInConversationNeeded() == 1)
                     {
                         Logger.i(TAG, "ShowNotificationFirstTimeContactUpdated Finished - GetIsFirstTimeInConversationNeeded == 1");
                         return;
@@ -190,12 +190,12 @@ namespace WelvaFen.Notifications
                     else
                     {
                         cancelationString = cancelationString_NotificationFirstTimeContactUpdatedInConversation;
-                        ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).SetIsFirstTimeInConversationNeeded(false);
+                        ApplicationTutorial.ApplicationTutorialLogics.GetInstance().SetIsFirstTimeInConversationNeeded(false);
                         messageToDisplay_BeginForm = context.Resources.GetString(Resource.String.firstTimeInConversation);
                     }
                     break;
                 case BatteryLevelLow:
-                    if (ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).GetIsFirstTimeLowBatteryNeeded() == 1)
+                    if (ApplicationTutorial.ApplicationTutorialLogics.GetInstance().GetIsFirstTimeLowBatteryNeeded() == 1)
                     {
                         Logger.i(TAG, "ShowNotificationFirstTimeContactUpdated Finished - GetIsFirstTimeLowBatteryNeeded == 1");
                         return;
@@ -203,7 +203,7 @@ namespace WelvaFen.Notifications
                     else
                     {
                         cancelationString = cancelationString_NotificationFirstTimeContactUpdatedBatteryLevelLow;
-                        ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).SetIsFirstTimeLowBatteryNeeded(false);
+                        ApplicationTutorial.ApplicationTutorialLogics.GetInstance().SetIsFirstTimeLowBatteryNeeded(false);
                         messageToDisplay_BeginForm = context.Resources.GetString(Resource.String.firstTimeLowBattery);
                     }
                     break;
@@ -223,16 +223,16 @@ namespace WelvaFen.Notifications
             // Creating the notification with two cool arrows and as much info as possible
             RemoteViews tutorialView_Expanded = new RemoteViews(context.PackageName, Resource.Layout.notification_48_tutorial_expanded);
                 string beginTitle = context.Resources.GetString(Resource.String.notification_tutorial_title);
-                int numberOfThisWelvaFenTip = ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).GetNumberOfNextWelvaFenTipIncreaseAndSave();
-                int maximalNumberOfWelvaFenTips = ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).GetMaximalNumberOfWelvaFenTips();
+                int numberOfThisWelvaFenTip = ApplicationTutorial.ApplicationTutorialLogics.GetInstance().GetNumberOfNextWelvaFenTipIncreaseAndSave();
+                int maximalNumberOfWelvaFenTips = ApplicationTutorial.ApplicationTutorialLogics.GetInstance().GetMaximalNumberOfWelvaFenTips();
                 beginTitle = string.Format(beginTitle, numberOfThisWelvaFenTip.ToString(), maximalNumberOfWelvaFenTips.ToString());
                 tutorialView_Expanded.SetTextViewText(Resource.Id.top_area_title, beginTitle);
-                if (numberOfThisWelvaFenTip > ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).GetMaximalNumberOfWelvaFenTips())
+                if (numberOfThisWelvaFenTip > ApplicationTutorial.ApplicationTutorialLogics.GetInstance().GetMaximalNumberOfWelvaFenTips())
                 {
-                    ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).SetIsFirstTimeSilentModeNeeded(false);
-                    ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).SetIsFirstTimeVibrateModeNeeded(false);
-                    ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).SetIsFirstTimeInConversationNeeded(false);
-                    ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).SetIsFirstTimeLowBatteryNeeded(false);
+                    ApplicationTutorial.ApplicationTutorialLogics.GetInstance().SetIsFirstTimeSilentModeNeeded(false);
+                    ApplicationTutorial.ApplicationTutorialLogics.GetInstance().SetIsFirstTimeVibrateModeNeeded(false);
+                    ApplicationTutorial.ApplicationTutorialLogics.GetInstance().SetIsFirstTimeInConversationNeeded(false);
+                    ApplicationTutorial.ApplicationTutorialLogics.GetInstance().SetIsFirstTimeLowBatteryNeeded(false);
                     Logger.i(TAG, "ShowNotificationFirstTimeContactUpdated Finished - numberOfThisTip is " + numberOfThisWelvaFenTip);
                     return;
                 }
@@ -317,7 +317,7 @@ namespace WelvaFen.Notifications
         {
             Logger.i(TAG, "ShowNotificationFirstTimeCrunchedContactIsAvailable Started");
 
-            ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).SetIsFirstTimeCrunchCameBackNeeded(false);
+            ApplicationTutorial.ApplicationTutorialLogics.GetInstance().SetIsFirstTimeCrunchCameBackNeeded(false);
 
             int notificationId = (int)System.DateTime.Now.Ticks;
 
@@ -379,7 +379,7 @@ namespace WelvaFen.Notifications
         {
             Logger.i(TAG, "ShowNotificationFirstTimeInPopupNotCrunched Started");
 
-            ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).SetIsFirstTimeInPopupNotCrunchedNeeded(false);
+            ApplicationTutorial.ApplicationTutorialLogics.GetInstance().SetIsFirstTimeInPopupNotCrunchedNeeded(false);
 
             int notificationId = (int)System.DateTime.Now.Ticks;
 
@@ -393,13 +393,13 @@ namespace WelvaFen.Notifications
             // Creating the notification with two cool arrows and as much info as possible
             RemoteViews tutorialView_Expanded = new RemoteViews(context.PackageName, Resource.Layout.notification_48_tutorial_expanded);
                 string beginTitle = context.Resources.GetString(Resource.String.notification_tutorial_title);
-                int numberOfThisWelvaFenTip = ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).GetNumberOfNextWelvaFenTipIncreaseAndSave();
-                int maximalNumberOfWelvaFenTips = ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).GetMaximalNumberOfWelvaFenTips();
+                int numberOfThisWelvaFenTip = ApplicationTutorial.ApplicationTutorialLogics.GetInstance().GetNumberOfNextWelvaFenTipIncreaseAndSave();
+                int maximalNumberOfWelvaFenTips = ApplicationTutorial.ApplicationTutorialLogics.GetInstance().GetMaximalNumberOfWelvaFenTips();
                 beginTitle = string.Format(beginTitle, numberOfThisWelvaFenTip.ToString(), maximalNumberOfWelvaFenTips.ToString());
                 tutorialView_Expanded.SetTextViewText(Resource.Id.top_area_title, beginTitle);
-                if (numberOfThisWelvaFenTip > ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).GetMaximalNumberOfWelvaFenTips())
+                if (numberOfThisWelvaFenTip > ApplicationTutorial.ApplicationTutorialLogics.GetInstance().GetMaximalNumberOfWelvaFenTips())
                 {
-                    ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).SetIsFirstTimeInPopupNotCrunchedNeeded(false);
+                    ApplicationTutorial.ApplicationTutorialLogics.GetInstance().SetIsFirstTimeInPopupNotCrunchedNeeded(false);
                     Logger.i(TAG, "ShowNotificationFirstTimeInPopupNotCrunched Finished - numberOfThisTip is " + numberOfThisWelvaFenTip);
                     return;
                 }
@@ -455,7 +455,7 @@ namespace WelvaFen.Notifications
         {
             Logger.i(TAG, "ShowNotificationFirstTimeIWasCrunched Started");
 
-            ApplicationTutorial.ApplicationTutorialLogics.GetInstance(context).SetIsFirstTimeIWasCrunchedNeeded(false);
+            ApplicationTutorial.ApplicationTutorialLogics.GetInstance().SetIsFirstTimeIWasCrunchedNeeded(false);
 
             int notificationId = (int)System.DateTime.Now.Ticks;
 

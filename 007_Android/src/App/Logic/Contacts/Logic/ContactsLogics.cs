@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
+using WelvaFen.DAL.Models;
 using WelvaFen.DAL;
 using WelvaFen.Helpers;
 
@@ -26,6 +29,27 @@ namespace WelvaFen.Logics.Contacts
             FillContactWithWelvaFenProperties(contact);
             Logger.i(TAG, "GetContactByPhoneNumber Finished");
             return contact;
+        }
+
+        /// <summary>
+        /// A user joined WelvaFen: the contacts of the address book with that number become WelvaFen contacts.
+        /// </summary>
+        /// <returns>Those contacts; null when the address book has none.</returns>
+        public List<Contact> SetContactAsWelvaFen(Context context, string normalizedPhoneNumber, string deviceType)
+        {
+            Logger.i(TAG, "SetContactAsWelvaFen Started");
+            List<Contact> contacts = AndroidContacts.GetContactsListByPhoneNumber(context, normalizedPhoneNumber);
+            if (contacts.IsNullOrEmpty())
+            {
+                Logger.i(TAG, "SetContactAsWelvaFen Finished - not in the address book");
+                return null;
+            }
+            WelvaFenDB_WelvaFenContacts.SaveWelvafenContacts(contacts.Select(c => new WelvaFenContact
+            {
+                LookupKey = c.LookupKey, Number = c.PhoneNumber, NormalizedNumber = normalizedPhoneNumber, DeviceType = deviceType
+            }).ToList());
+            Logger.i(TAG, "SetContactAsWelvaFen Finished");
+            return contacts;
         }
 
         public static void FillContactWithWelvaFenProperties(Contact contact)
