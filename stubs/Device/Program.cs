@@ -190,6 +190,14 @@ namespace WelvaFen.Device
                 case "notifications":
                     Notifications();
                     break;
+                case "push":
+                    // a GCM message: its type (a PushMessageType name) and its data
+                    Broadcast("com.google.android.c2dm.intent.RECEIVE", new[] { new KeyValuePair<string, object>("messagetype", a[0]) }
+                        .Concat(a.Skip(1).Select(kv => kv.Split(new[] { '=' }, 2)).Select(kv => new KeyValuePair<string, object>(kv[0], kv.Length > 1 ? kv[1] : ""))).ToArray());
+                    break;
+                case "tap":
+                    Tap(int.Parse(a[0], CultureInfo.InvariantCulture), a.Length > 1 ? a[1] : null);
+                    break;
                 case "prefs":
                     Prefs(a.Length > 0 ? a[0] : "welvaFen");
                     break;
@@ -280,17 +288,53 @@ namespace WelvaFen.Device
             }
         }
 
-        /// <summary>The notifications that the stand-in keeps (Host.Notifications, once it has them).</summary>
+        /// <summary>The notifications in the status bar, by id.</summary>
         static void Notifications()
         {
-            var member = typeof(Host).GetMember("Notifications", BindingFlags.Public | BindingFlags.Static).FirstOrDefault();
-            var value = member is FieldInfo ? ((FieldInfo)member).GetValue(null) : member is PropertyInfo ? ((PropertyInfo)member).GetValue(null) : null;
-            var items = (value as IEnumerable)?.Cast<object>().ToList() ?? new List<object>();
+            List<KeyValuePair<int, Android.App.Notification>> items;
+            lock (Host.Notifications)
+            {
+                items = Host.Notifications.ToList();
+            }
             Console.WriteLine(items.Count == 0 ? "no notifications" : "notifications:");
             foreach (var item in items)
             {
-                Console.WriteLine("  " + item);
+                Console.WriteLine("  " + item.Key + ": " + item.Value);
             }
+        }
+
+        /// <summary>A tap on a notification (or on one of its buttons, by its view's id): its intent is sent.</summary>
+        static void Tap(int id, string button)
+        {
+            Android.App.Notification notification;
+            lock (Host.Notifications)
+            {
+                if (!Host.Notifications.TryGetValue(id, out notification))
+                {
+                    Console.WriteLine("error: no notification " + id);
+                    return;
+                }
+            }
+            Android.App.PendingIntent pendingIntent = notification.ContentIntent;
+            if (button != null)
+            {
+                pendingIntent = new[] { notification.ContentView, notification.BigContentView }.Where(v => v != null)
+                    .Select(v => v.Clicks.TryGetValue(button, out var click) ? click : null).FirstOrDefault(c => c != null);
+            }
+            if (pendingIntent == null)
+            {
+                Console.WriteLine("error: nothing to tap there");
+                return;
+            }
+            if (button == null && notification.AutoCancel)
+            {
+                lock (Host.Notifications)
+                {
+                    Host.Notifications.Remove(id);
+                }
+            }
+            Console.WriteLine("tap " + id + (button != null ? " " + button : "") + ": " + pendingIntent.Intent);
+            pendingIntent.Send();
         }
 
         static void Prefs(string name)
