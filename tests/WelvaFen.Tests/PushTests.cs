@@ -97,6 +97,11 @@ namespace WelvaFen.Tests
             // the user answers with a call from the notification's button
             notification.BigContentView.Clicks["rlCallContact"].Send();
             Assert.Contains("activity: android.intent.action.CALL tel:" + Bob, Host.Shown);
+
+            // "not relevant" dismisses it
+            notification.BigContentView.Clicks["rlNotRelevant"].Send();
+            Host.Settle();
+            Assert.Empty(Host.Notifications);
         }
 
         [Fact]
@@ -120,6 +125,22 @@ namespace WelvaFen.Tests
             var notification = OnlyNotification();
             Assert.Equal("From the WelvaFen team", notification.Title);
             Assert.Equal("Version 2 is out", notification.ContentView.Texts["tvMessage"]);
+        }
+
+        [Fact]
+        public void ATutorialNotificationsDontShowAgainButtonEndsTheTipsAndTheNotification()
+        {
+            Push("SimpleMessage", "title", "Tip", "message", "Crunch a busy contact");
+            int id;
+            lock (Host.Notifications) id = Host.Notifications.Keys.Single();
+            var tapped = new Intent(Application.Context, typeof(NotificationButtonClickHandlerService))
+                .PutExtra("notificationId", id).PutExtra("buttonType", "DontShowAgain");
+
+            PendingIntent.GetService(Application.Context, 0, tapped, 0).Send();
+            Host.Settle();
+
+            Assert.Empty(Host.Notifications);
+            Assert.Equal(1, Logics.ApplicationTutorial.ApplicationTutorialLogics.GetInstance().GetIsFirstTimeSilentModeNeeded());
         }
 
         [Fact]

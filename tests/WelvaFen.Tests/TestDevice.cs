@@ -21,6 +21,7 @@ namespace WelvaFen.Tests
                 field.SetValue(null, null);
             }
             Global.PendingActions = new WelvaFen.PhoneState.PendingActions();
+            WelvaFen.Notifications.NotificationCancellationReceiver<WelvaFen.Notifications.GCMNotificationData>.NotificationCount = 0;
             typeof(WelvaFen.Logics.Contacts.PhoneNumbersLogics).GetField("m_MobileNumbersDictionary", flags).SetValue(null, null);
         }
 
