@@ -24,17 +24,9 @@ namespace WelvaFen.Tests
             m_Server.Dispose();
         }
 
-        /// <summary>A phone whose user finished the registration, as the registration leaves it.</summary>
         void RegisteredPhone()
         {
-            TestServer.NewPhone();
-            m_Server.Register(Me);
-            var user = UserUtils.User;
-            user.PhoneNumber = Me;
-            user.Region = "US";
-            UserUtils.User = user;
-            UserUtils.SaveRegistered(true);
-            WelvaFen.DAL.WelvaFenDB.CreateAllTables();
+            m_Server.RegisteredPhone(Me);
         }
 
         static void Broadcast(string action, params string[] extras)

@@ -22,14 +22,7 @@ namespace WelvaFen.Tests
 
         public PushTests()
         {
-            TestServer.NewPhone();
-            m_Server.Register(Me);
-            var user = UserUtils.User;
-            user.PhoneNumber = Me;
-            user.Region = "US";
-            UserUtils.User = user;
-            UserUtils.SaveRegistered(true);
-            WelvaFenDB.CreateAllTables();
+            m_Server.RegisteredPhone(Me);
             DeviceData.AddContact("Bob", Bob);
             lock (Host.Notifications) Host.Notifications.Clear();
         }

@@ -48,6 +48,20 @@ namespace WelvaFen.Tests
             Global.RenewServer();
         }
 
+        /// <summary>A new phone whose user finished the registration, as the registration leaves it.</summary>
+        public string RegisteredPhone(string phoneNumber)
+        {
+            var dir = NewPhone();
+            Register(phoneNumber);
+            var user = UserUtils.User;
+            user.PhoneNumber = phoneNumber;
+            user.Region = "US";
+            UserUtils.User = user;
+            UserUtils.SaveRegistered(true);
+            WelvaFen.DAL.WelvaFenDB.CreateAllTables();
+            return dir;
+        }
+
         /// <summary>Registers this phone's user as the registration does: a code by SMS, then the code back.</summary>
         public void Register(string phoneNumber)
         {
